@@ -1,0 +1,10 @@
+namespace Arranger
+{
+    /// <summary>
+    /// Adds nothing to StringsBase.
+    /// </summary>
+    class Strings : SharedClasses.StringsBase
+    {
+
+    }
+}
