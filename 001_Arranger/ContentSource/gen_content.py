@@ -196,7 +196,10 @@ def main():
     flat("Textures/Menu/loading", 96, 96, (230, 230, 230, 255))
     flat("Textures/logo_minetix", 512, 256, (60, 60, 60, 255))
     flat("Textures/messTrial", 600, 300, (40, 60, 90, 255))
-    flat("Textures/Effects/waterfall", 64, 64, (128, 128, 128, 255))
+    # The refraction's displacement map needs a pattern: a flat one shifts the picture without moving it.
+    png(os.path.join(OBJ, "Textures/Effects/waterfall.png"), 64, 64,
+        [(x, 0, 8, 64, (96, 160, 128, 255) if x % 16 else (160, 96, 128, 255)) for x in range(0, 64, 8)])
+    textures.append("Textures/Effects/waterfall")
     flat("Textures/Puzzles/frame", 32, 1, (70, 50, 30, 255))
     flat("Textures/Puzzles/frame_corner", 32, 32, (70, 50, 30, 255))
     for (name, (w, h), option, board, colour, layers) in PUZZLES + PUZZLES_XTRA:
