@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using SharedClasses;
 using SharedClasses.PivotMenuSystem;
+using FloodedRenderEngine.Drawing;
 #if PlatformWindows8WindowsPhone8
 using Windows.Foundation;
 using Windows.Phone.System.UserProfile;

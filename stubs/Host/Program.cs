@@ -1,0 +1,47 @@
+// Stand-in for the Android device: it sets the display (1280x720 at density 1 unless the
+// arguments say otherwise: [WIDTHxHEIGHT [DENSITY]]) and lets the mouse act as the touch screen
+// once the game's window exists. Then, as Android does for the launcher activity, it creates
+// Arranger.MainActivity and calls its OnCreate, which builds the game and runs it.
+using System.Globalization;
+using Android.Util;
+using Android.Views;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int width = 1280;
+            int height = 720;
+            float density = 1;
+            if (args.Length > 0)
+            {
+                string[] size = args[0].Split('x');
+                width = int.Parse(size[0], CultureInfo.InvariantCulture);
+                height = int.Parse(size[1], CultureInfo.InvariantCulture);
+            }
+            if (args.Length > 1)
+            {
+                density = float.Parse(args[1], CultureInfo.InvariantCulture);
+            }
+
+            Arranger.MainActivity activity = new Arranger.MainActivity();
+            DisplayMetrics metrics = activity.Resources.DisplayMetrics;
+            metrics.WidthPixels = width;
+            metrics.HeightPixels = height;
+            metrics.Density = density;
+            activity.WindowManager.DefaultDisplay.Rotation = SurfaceOrientation.Rotation0;
+
+            // The touch panel belongs to the game's window, which exists once the app sets its view.
+            activity.ContentViewSet += (sender, e) =>
+            {
+                TouchPanel.EnableMouseTouchPoint = true;
+                TouchPanel.EnableMouseGestures = true;
+            };
+
+            activity.PerformCreate(null);
+        }
+    }
+}
