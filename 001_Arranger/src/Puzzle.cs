@@ -37,3 +37,44 @@ public enum PicType
 
 public enum SoundType { SFX, Music }
 public enum SoundName { capture_flag, krock, select_no, select_yes, menu_cancel, menu_change_selection, menu_select }
+
+/// <summary>
+/// Layer animation codes of the puzzle content (the first field of a layer animation entry).
+/// Each takes the value of the TextureAnimationType member that does the same thing; squat, with
+/// no counterpart there, follows after them.
+/// </summary>
+public enum AnimationType
+{
+  rotate = (int)TextureAnimationType.rotate,
+  float_sinusway = (int)TextureAnimationType.waveUpwards,
+  scale = (int)TextureAnimationType.scale,
+  entry = (int)TextureAnimationType.avatarAnimation,
+  follow_bone = (int)TextureAnimationType.avatarBonePosition,
+  gaussian_blur = (int)TextureAnimationType.shader_gaussianblur,
+  distortion = (int)TextureAnimationType.shader_Water,
+  jump = (int)TextureAnimationType.moveX,
+  wiggle = (int)TextureAnimationType.swing,
+  rotation = (int)TextureAnimationType.initialrotation,
+  origin = (int)TextureAnimationType.pivot,
+  float_out = (int)TextureAnimationType.waveDownwards,
+  repeatXYRandomStartSpeed = (int)TextureAnimationType.scrollingBackground,
+  rotate_clock = (int)TextureAnimationType.clock,
+  float_out_rotate = (int)TextureAnimationType.waveSwingDownwards,
+  freeFloat = (int)TextureAnimationType.rain,
+  none_last = (int)TextureAnimationType.anim,
+  disappear = (int)TextureAnimationType.glare,
+  squirt = (int)TextureAnimationType.blink,
+  jumbo = (int)TextureAnimationType.softpingpong,
+  water_refraction = (int)TextureAnimationType.shader_Refraction,
+  squat
+}
+
+/// <summary>
+/// Index of a puzzle list in GameSettings.PuzzleLists; list 0 is the one the main menu shows.
+/// </summary>
+public enum PuzzleCategoryEnum { DigitalArt = 0, Xtra = 2 }
+
+/// <summary>
+/// russian is the index of the Russian translation credit in ProjectSettings.CreditedNames.
+/// </summary>
+public enum LanguageEnum { russian = 22 }

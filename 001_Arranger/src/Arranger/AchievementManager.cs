@@ -14,12 +14,12 @@ namespace Arranger
         public AchievementManager(ContentManager content, SpriteFont _font)
             : base(content, _font, .35f)
         {
-            this.AddAchievementInfo(AchievementType.PostOnMyWall, "", "", true, 33);
-            this.AddAchievementInfo(AchievementType.Puzzle1_anim_1_180, "", "", true, 34);
-            this.AddAchievementInfo(AchievementType.Puzzle2_anim_2_162, "", "", true, 35);
-            this.AddAchievementInfo(AchievementType.Puzzle3_anim_3_150, "", "", true, 36);
-            this.AddAchievementInfo(AchievementType.Puzzle10_anim_15_140, "", "", true, 37);
-            this.AddAchievementInfo(AchievementType.Puzzle15_anim_21_120, "", "", true, 38);
+            this.AddAchievementInfo(AchievementType.PostOnMyWall, "", "", true, 33, null, null, null);
+            this.AddAchievementInfo(AchievementType.Puzzle1_anim_1_180, "", "", true, 34, null, null, null);
+            this.AddAchievementInfo(AchievementType.Puzzle2_anim_2_162, "", "", true, 35, null, null, null);
+            this.AddAchievementInfo(AchievementType.Puzzle3_anim_3_150, "", "", true, 36, null, null, null);
+            this.AddAchievementInfo(AchievementType.Puzzle10_anim_15_140, "", "", true, 37, null, null, null);
+            this.AddAchievementInfo(AchievementType.Puzzle15_anim_21_120, "", "", true, 38, null, null, null);
             
             boxColor = new Color(148, 130, 102);
             boxBorderColor = new Color(69, 52, 32);

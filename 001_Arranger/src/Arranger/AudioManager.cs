@@ -13,18 +13,18 @@ namespace Arranger
         #region Initialization
 
         /// <summary>
-        /// Each SoundType can be added only once; a duplicate key would make Add throw.
+        /// Each SoundName can be added only once; a duplicate key would make Add throw.
         /// </summary>
         protected AudioManager(string settingsFile, ContentManager content)
             : base(settingsFile, content)
         {
-            soundEffects.Add((int)SoundType.Diamond, content.Load<SoundEffect>("Audio/SFX/capture_flag"));
-            soundEffects.Add((int)SoundType.Crush, content.Load<SoundEffect>("Audio/SFX/krock"));
-            soundEffects.Add((int)SoundType.Fail, content.Load<SoundEffect>("Audio/SFX/select_no"));
-            soundEffects.Add((int)SoundType.Swap, content.Load<SoundEffect>("Audio/SFX/select_yes"));
-            soundEffects.Add((int)SoundType.Back, content.Load<SoundEffect>("Audio/SFX/menu_cancel"));
-            soundEffects.Add((int)SoundType.MenuSelect, content.Load<SoundEffect>("Audio/SFX/menu_change_selection"));
-            soundEffects.Add((int)SoundType.MenuSelect2, content.Load<SoundEffect>("Audio/SFX/menu_select"));
+            soundEffects.Add((int)SoundName.capture_flag, content.Load<SoundEffect>("Audio/SFX/capture_flag"));
+            soundEffects.Add((int)SoundName.krock, content.Load<SoundEffect>("Audio/SFX/krock"));
+            soundEffects.Add((int)SoundName.select_no, content.Load<SoundEffect>("Audio/SFX/select_no"));
+            soundEffects.Add((int)SoundName.select_yes, content.Load<SoundEffect>("Audio/SFX/select_yes"));
+            soundEffects.Add((int)SoundName.menu_cancel, content.Load<SoundEffect>("Audio/SFX/menu_cancel"));
+            soundEffects.Add((int)SoundName.menu_change_selection, content.Load<SoundEffect>("Audio/SFX/menu_change_selection"));
+            soundEffects.Add((int)SoundName.menu_select, content.Load<SoundEffect>("Audio/SFX/menu_select"));
         }
         
         public static void Initialize(string settingsFile, ContentManager content)

@@ -99,7 +99,7 @@ namespace Arranger
                         // stays open.
                         if (ConfirmEH != null)
                         {
-                            ConfirmEH(this, new PlayerIndexEventArgs(PlayerIndex.One));
+                            ConfirmEH(this, new PlayerIndexEventArgs((int)PlayerIndex.One));
                             ExitScreen();
                         }
                     }

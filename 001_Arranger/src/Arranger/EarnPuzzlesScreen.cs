@@ -100,6 +100,14 @@ namespace Arranger
         {
             public AchievementType achievement;
             public string title;
+
+            /// <summary>
+            /// This game has no platinum achievement: length matches no real one.
+            /// </summary>
+            public static class PearlAchievement
+            {
+                public const AchievementType Platinum = AchievementType.length;
+            }
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Arranger
             explosionParticleEffect.Stop();
 
             // Upper bound of Next is exclusive, so 256 allows every byte value.
-            color = new Color((Byte)RandomMath.Random.Next(0, 256), (Byte)RandomMath.Random.Next(0, 256), (Byte)RandomMath.Random.Next(0, 256), 255);
+            color = new Color((Byte)RandomMath.Random.Next(0, 256), (Byte)RandomMath.Random.Next(0, 256), (Byte)RandomMath.Random.Next(0, 256), (Byte)255);
 
             direction = RandomMath.RandomBetween(-1, 1);
 

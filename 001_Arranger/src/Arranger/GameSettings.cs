@@ -737,7 +737,7 @@ namespace Arranger
                             // fit.
                             Point tileCount = new Point(GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles.Length, GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[0].Length);
                             float rotationValue;
-                            if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)ArrangerPuzzleOptions.RotatedTiles)
+                            if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                                 rotationValue = MathHelper.PiOver2;
                             else
                                 rotationValue = 0;

@@ -1340,7 +1340,7 @@ namespace Arranger
                     if (!IsExiting)
                     {
                         // Back or Escape opens pause only when no message is showing.
-                        if (!GameplayScreen.stringMessageOn && (input.IsNewButtonPress(Buttons.Back, null) || input.IsNewKeyPress(Keys.Escape, null)))
+                        if (!GameplayScreen.stringMessageOn && (input.IsNewButtonPress(Buttons.Back) || input.IsNewKeyPress(Keys.Escape)))
                         {
                             PressedPause();
                         }
@@ -1356,7 +1356,7 @@ namespace Arranger
 
                                 if (doClick
                                     || input.IsNewButtonPress(Buttons.Start, GameSettings.Global.Host)
-                                    || input.IsNewKeyPress(Keys.Escape, null))
+                                    || input.IsNewKeyPress(Keys.Escape))
                                 {
                                     // The pause button only acts when this screen is near the top
                                     // of the stack (two or three screens), so it does not open

@@ -105,16 +105,16 @@ namespace Arranger
             FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, position, new Rectangle?(uniqueButtonSourceRectangle), buttonTint, 0, new Vector2((float)uniqueButtonSourceRectangle.Width * 0.5f, (float)uniqueButtonSourceRectangle.Height * 0.5f), GameSettings.Global.MenuScale, SpriteEffects.None, 0, 1);
             if (text != null)
             {
-                Vector2 measured = PivotMenuSystem.PivotCategory.font.MeasureString(text);
+                Vector2 measured = SharedClasses.PivotMenuSystem.PivotCategory.font.MeasureString(text);
                 // Text scale is capped so the measured string fits the back sprite minus the
                 // horizontal padding on both sides, then scaled by MenuScale.
-                float tileScale = Math.Min(PivotMenuSystem.PivotCategory.tileFontScale, (backSourceRectangle.Width - PivotMenuSystem.PivotCategory.tileTextOffset.X * 2) / measured.X) * GameSettings.Global.MenuScale;
+                float tileScale = Math.Min(SharedClasses.PivotMenuSystem.PivotCategory.tileFontScale, (backSourceRectangle.Width - SharedClasses.PivotMenuSystem.PivotCategory.tileTextOffset.X * 2) / measured.X) * GameSettings.Global.MenuScale;
                 // Origin at the bottom-left of the text, so screenPos anchors the baseline corner
                 // inside the tile.
                 Vector2 origin = measured * new Vector2(0, 1);
 
-                Vector2 screenPos = new Vector2(PivotMenuSystem.PivotCategory.tileTextOffset.X - backSourceRectangle.Width * 0.5f,
-                                           backSourceRectangle.Height - backSourceRectangle.Height * 0.5f - PivotMenuSystem.PivotCategory.tileTextOffset.Y) * GameSettings.Global.MenuScale;
+                Vector2 screenPos = new Vector2(SharedClasses.PivotMenuSystem.PivotCategory.tileTextOffset.X - backSourceRectangle.Width * 0.5f,
+                                           backSourceRectangle.Height - backSourceRectangle.Height * 0.5f - SharedClasses.PivotMenuSystem.PivotCategory.tileTextOffset.Y) * GameSettings.Global.MenuScale;
 
                 FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(font, text, position + screenPos, color, 0f, origin, tileScale, SpriteEffects.None, 0, 1);
             }

@@ -224,7 +224,7 @@ namespace Arranger
 		public override void Draw(float elapsedTime)
 		{
 			// Tint any other screens that were drawn beneath the popup.
-			this.ScreenManager.FadeBackBufferToColor((1f - this.TransitionPosition) * 0.8f, new Color(29, 112, 180));
+			this.ScreenManager.FadeBackBufferToColor((1f - this.TransitionPosition) * 0.8f, new Color(29, 112, 180), 1);
 
 			// The bar slides up by its own scaled height as TransitionPosition goes from 0 to 1.
 			float vOffset = this.TransitionPosition * -this.ingamemenu_back_srcRec.Height * GameSettings.Global.MenuScale;

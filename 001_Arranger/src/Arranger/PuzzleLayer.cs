@@ -24,7 +24,7 @@ namespace Arranger
         Vector2 OrgPosition= Vector2.Zero;
 
         public Dictionary<int,AnimationProperty> AnimationProperties = null;
-        public LayerType LayerType = LayerType.none;
+        public LayerType LayerType = LayerType.texture;
 
         private bool pingPongAnimBack = false;
         private int currentAvatarAnimation = 0;

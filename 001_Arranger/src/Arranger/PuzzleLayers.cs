@@ -53,7 +53,7 @@ namespace Arranger
                 {
                     ContainsAvatarLayer = true;
                 }
-                else if (newLayer.LayerType == LayerType.normal)
+                else if (newLayer.LayerType == LayerType.texture)
                 {
                     if (MaxSize.X < newLayer.Width)
                         MaxSize.X = newLayer.Width;

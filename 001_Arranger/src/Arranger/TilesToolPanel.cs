@@ -67,7 +67,7 @@ namespace Arranger
             {
                 switch (contentType)
                 {
-                    case PicType.PlaySurfaces:
+                    case PicType.Pictures:
 
                         List<int> existingPieces = new List<int>();
                         for (int i = 0; i < GameSettings.GridSize.X; i++)
@@ -150,7 +150,7 @@ namespace Arranger
                         (toolBarSide == ToolBarSide.Right && GameSettings.Global.screenResolution.X - mousePos.X > width) ||
                         (toolBarSide == ToolBarSide.Bottom && GameSettings.Global.screenResolution.Y - mousePos.Y > width)))
                     {
-                        if (contentType == PicType.PlaySurfaces)
+                        if (contentType == PicType.Pictures)
                         {
                             GameplayScreen.PlacingImageIndex = mouseDownImage;
                             GameplayScreen.IsPlacingImage = true;
@@ -574,7 +574,7 @@ namespace Arranger
                     // pieces add the jig size on both sides of that side.
                     if (GameSettings.Global.UseShapedPieces) _scale = (float)btnTexture.Width / (float)Math.Max(GameplayScreen.CurrentPuzzle.TileSize[0] + GameplayScreen.JigSize.Y * 2, GameplayScreen.CurrentPuzzle.TileSize[1] + GameplayScreen.JigSize.Y * 2) * 0.92f;
                     else _scale = (float)btnTexture.Width / (float)Math.Max(GameplayScreen.CurrentPuzzle.TileSize[0], GameplayScreen.CurrentPuzzle.TileSize[1]) * 0.92f;
-                    pt.Draw(pos, _scale * toolBarScale, transitionAlpha, 2, true);
+                    pt.Draw(pos, _scale * toolBarScale, transitionAlpha, 2, true, 0f);
                 }
                 else
                 {

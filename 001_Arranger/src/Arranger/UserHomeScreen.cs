@@ -18,7 +18,7 @@ namespace Arranger
     class UserHomeScreen : GameScreen
     {
         #region Declaration Section ###########################
-        Helpers.ButtonsHelper buttons = new Helpers.ButtonsHelper();
+        SharedClasses.Helpers.ButtonsHelper buttons = new SharedClasses.Helpers.ButtonsHelper();
         Rectangle ico_alert_srcRec;
         Rectangle menuitem_battlesword_srcRec;
         Rectangle menuitem_battleman_srcRec;
@@ -52,7 +52,7 @@ namespace Arranger
             Color BackColor = new Color(29, 112, 180);
             Color BackInColor = new Color(15, 103, 169);
             Color BackOutColor = new Color(197, 181, 149);
-            Color TextColor = PivotMenuSystem.PivotCategory.tileFontColor;
+            Color TextColor = SharedClasses.PivotMenuSystem.PivotCategory.tileFontColor;
             Rectangle BackRec = GameSettings.Global.MenuMaterial.GetTileByName("btn_long").SourceRectangle;
 
             menuitem_battleman_srcRec = GameSettings.Global.MenuMaterial.GetTileByName("menuitem_battleman").SourceRectangle;

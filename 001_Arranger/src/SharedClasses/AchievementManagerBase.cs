@@ -18,8 +18,8 @@ using MinetixGames.FloodedRenderEngine.Drawing;
 using FloodedRenderEngine;
 using FloodedRenderEngine.Drawing;
 
-using MinetixGamesServices.MinetixGamesServiceReference;
-using MinetixGamesServices;
+using MexondGamesServices.MexondGamesServiceReference;
+using MexondGamesServices;
 using System.Linq;
 
 #endregion

@@ -3,7 +3,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using FloodedRenderEngine.Drawing;
 using Microsoft.Xna.Framework.Input;
-using MinetixGamesServices.MinetixGamesServiceReference;
+using MexondGamesServices.MexondGamesServiceReference;
 
 namespace SharedClasses
 {

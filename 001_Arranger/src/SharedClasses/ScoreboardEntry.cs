@@ -1,5 +1,5 @@
 using System;
-using MinetixGamesServices.MinetixGamesServiceReference;
+using MexondGamesServices.MexondGamesServiceReference;
 
 namespace SharedClasses
 {

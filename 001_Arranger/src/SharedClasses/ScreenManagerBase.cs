@@ -98,6 +98,23 @@ namespace SharedClasses
             input = GameSettings.Global.GetInputState();
         }
 
+        private bool initialized = false;
+
+        public override void Initialize()
+        {
+            initialized = true;
+            base.Initialize();
+        }
+
+        /// <summary>
+        /// Initializes the component unless the game already did when it was added.
+        /// </summary>
+        public void InitializeIfNeeded()
+        {
+            if (!initialized)
+                Initialize();
+        }
+
         #endregion
 
         #region Content

@@ -5,7 +5,7 @@ namespace SharedClasses
     using FloodedRenderEngine.G2D;
     using FloodedRenderEngine.GameplayServices;
     using MediaLibraryAccess;
-    using MinetixGamesServices;
+    using MinetixGamesServiceReference = MexondGamesServices.MexondGamesServiceReference;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;

@@ -295,7 +295,7 @@ namespace Arranger.PivotMenuSystem
             // Unhooked before the answer is checked, so a later question elsewhere never triggers
             // an invite from here.
             GameSettings.Global.DisplayQuestionMessageEH -= new GameSettingsBase.DisplayQuestionEventHandler(Global_DisplayQuestionMessageEH);
-            if (e.result == GameSettingsBase.DisplayQuestionResult.Yse)
+            if (e.result == GameSettingsBase.DisplayQuestionResult.Yes)
             {
                 string _txt = StringsBase.Get("msg_emailinvite");
                 string _subject = StringsBase.Get("msg_emailinvitesubject");

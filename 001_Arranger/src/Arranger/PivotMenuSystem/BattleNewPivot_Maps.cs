@@ -51,7 +51,7 @@ namespace Arranger.PivotMenuSystem
 
         void confirmScreen_ConfirmEH(object sender, SharedClasses.PlayerIndexEventArgs e)
         {
-            GameSettings.Global.GlobalServices_Turn_NewGame(((BattlesScreen_new_puzzle)this.motherScreen).selectedFriend.UserID.ToString(), ((BattlesScreen_new_puzzle)this.motherScreen).selectedFriend.DisplayName, MinetixGamesServices.MinetixGamesServiceReference.UserServiceEnum.OtherFriend, 0, GameSettings.PuzzleLists[((BattlesScreen_new_puzzle)this.motherScreen).selectedPuzzle.X].PuzzleItems[((BattlesScreen_new_puzzle)this.motherScreen).selectedPuzzle.Y].Name);
+            GameSettings.Global.GlobalServices_Turn_NewGame(((BattlesScreen_new_puzzle)this.motherScreen).selectedFriend.UserID.ToString(), ((BattlesScreen_new_puzzle)this.motherScreen).selectedFriend.DisplayName, MexondGamesServices.MexondGamesServiceReference.UserServiceEnum.OtherFriend, 0, GameSettings.PuzzleLists[((BattlesScreen_new_puzzle)this.motherScreen).selectedPuzzle.X].PuzzleItems[((BattlesScreen_new_puzzle)this.motherScreen).selectedPuzzle.Y].Name);
             this.motherScreen.ExitScreen();
         }
 

@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using SharedClasses;
 
 using FloodedRenderEngine.Drawing;
-using MinetixGamesServices.MinetixGamesServiceReference;
+using MexondGamesServices.MexondGamesServiceReference;
 
 namespace Arranger.PivotMenuSystem
 {

@@ -145,7 +145,7 @@ namespace Arranger.PivotMenuSystem
             // One-shot handler: it is removed before the answer is read, so it serves only this
             // question.
             GameSettings.Global.DisplayQuestionMessageEH -= new GameSettingsBase.DisplayQuestionEventHandler(Global_EmailInvitationQuestionMessageEH);
-            if (e.result == GameSettingsBase.DisplayQuestionResult.yes)
+            if (e.result == GameSettingsBase.DisplayQuestionResult.Yes)
             {
                 GameSettings.Global.OpenComposeEmail(string.Format(StringsBase.Get("msg_emailinvite"), ProjectSettings.GameTitle, GameSettings.Global.OnlineUser.UserName), string.Format(StringsBase.Get("msg_emailinvitesubject"), ProjectSettings.GameTitle), lastSearchUserName);
                 // The screen closes after the mail composer opens, so the list is not left waiting
@@ -177,9 +177,9 @@ namespace Arranger.PivotMenuSystem
         {
             GameSettings.Global.DisplayQuestionMessageEH -= new GameSettingsBase.DisplayQuestionEventHandler(Global_RemoveQuestionMessageEH);
             // Only a yes answer removes anything; any other answer leaves the list as it was.
-            if (e.result == GameSettingsBase.DisplayQuestionResult.yes)
+            if (e.result == GameSettingsBase.DisplayQuestionResult.Yes)
             {
-                GameSettings.Global.GlobalServices.RemoveFriend(GameSettings.Global.OnlineUserID, GameSettings.Global.OnlineUserKey, friendIDToRemove.ToString().ToString(), MexondGamesServiceReference.UserServiceEnum.Trial, GameSettings.Global.GameId);
+                GameSettings.Global.GlobalServices.RemoveFriend(GameSettings.Global.OnlineUserID, GameSettings.Global.OnlineUserKey, friendIDToRemove.ToString().ToString(), MexondGamesServices.MexondGamesServiceReference.UserServiceEnum.Trial, GameSettings.Global.GameId);
                 // The friend is removed locally at once, without waiting for the service reply,
                 // and the row goes too, so the count check in Draw still holds.
                 GameSettings.Global.OnlineFriends.RemoveAll(x => x.UserID == friendIDToRemove);

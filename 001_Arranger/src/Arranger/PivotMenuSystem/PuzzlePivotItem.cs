@@ -55,7 +55,7 @@ namespace Arranger.PivotMenuSystem
             : this(_pli, _motherPivot, null)
         { }
         public PuzzlePivotItem(PuzzleListItem _pli, PuzzlesPivot _motherPivot, EarnPuzzlesScreen.EarnPuzzleInfo _earnedInfo)
-            : base(null, _motherPivot)
+            : base(null, _motherPivot, null, Rectangle.Empty)
         {
             puzzleListItem = _pli;
             percentCompleted = (int)_pli.SavedPuzzle.PercentComplete(_pli);
