@@ -7,15 +7,16 @@ using Xunit;
 
 namespace Arranger.Tests
 {
-    public class EffectsTests : IClassFixture<GraphicsFixture>
+    [Collection("Game")]
+    public class EffectsTests
     {
         const int Size = 256;
         const int Stripe = 32;
         const int Row = 100;
 
-        readonly GraphicsFixture graphics;
+        readonly GameFixture graphics;
 
-        public EffectsTests(GraphicsFixture _graphics)
+        public EffectsTests(GameFixture _graphics)
         {
             graphics = _graphics;
         }
