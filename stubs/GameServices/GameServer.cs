@@ -303,12 +303,15 @@ namespace MexondGamesServices
             return ranked;
         }
 
+        /// <summary>
+        /// Null (no result) when the board holds no score in the scope.
+        /// </summary>
         public static LeaderboardScores GetLeaderboard(int leaderboardId, LeaderboardScope scope, int start, int count, int signedInUserId)
         {
             User socialUser;
             users.TryGetValue(signedInUserId, out socialUser);
             Score[] board = Ranked(leaderboardId, scope, socialUser).Skip(Math.Max(0, start)).Take(Math.Max(0, count)).ToArray();
-            return new LeaderboardScores() { LeaderboardScope = scope, Rivals = false, Scores = board };
+            return board.Length == 0 ? null : new LeaderboardScores() { LeaderboardScope = scope, Rivals = false, Scores = board };
         }
 
         public static LeaderboardScores GetRivals(int leaderboardId, LeaderboardScope scope, string userName, int userId, int count)

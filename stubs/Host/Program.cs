@@ -1,10 +1,12 @@
 // Stand-in for the Android device: it sets the display (1280x720 at density 1 unless the
-// arguments say otherwise: [WIDTHxHEIGHT [DENSITY]]) and lets the mouse act as the touch screen
-// once the game's window exists. Then, as Android does for the launcher activity, it creates
-// Arranger.MainActivity and calls its OnCreate, which builds the game and runs it.
+// arguments say otherwise: [WIDTHxHEIGHT [DENSITY]]) and, once the game's window exists, lets the
+// mouse act as the touch screen and the keyboard as the Back key and turning (DeviceInput).
+// Then, as Android does for the launcher activity, it creates Arranger.MainActivity and calls its
+// OnCreate, which builds the game and runs it.
 using System.Globalization;
 using Android.Util;
 using Android.Views;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Host
@@ -37,8 +39,15 @@ namespace Host
             // The touch panel belongs to the game's window, which exists once the app sets its view.
             activity.ContentViewSet += (sender, e) =>
             {
+                // On Android a full-screen game fills the device's screen. DesktopGL's full screen
+                // leaves the sizing to a window manager, and Xvfb has none: the window would keep
+                // SDL's first 800x480. A borderless window of the screen's size is the device's screen.
+                Game game = Arranger.GameSettings.Global.Game;
+                ((GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
+                game.Window.IsBorderless = true;
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
+                DeviceInput.Start(activity);
             };
 
             activity.PerformCreate(null);

@@ -58,6 +58,10 @@ namespace Arranger.Tests
                     activity.ContentViewSet += (sender, e) =>
                     {
                         started = GameSettings.Global.Game;
+                        // As the Host does: a borderless window of the screen's size, since
+                        // DesktopGL's full screen leaves the window's size to a window manager.
+                        ((GraphicsDeviceManager)started.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
+                        started.Window.IsBorderless = true;
                         started.Components.Add(new Pump(started));
                         ready.Set();
                     };

@@ -1,4 +1,5 @@
 using System.Linq;
+using Arranger.PivotMenuSystem;
 using Xunit;
 
 namespace Arranger.Tests
@@ -21,6 +22,10 @@ namespace Arranger.Tests
             game.Run(() =>
             {
                 Assert.IsType<BackgroundScreen>(game.ScreenManager.BackGround);
+                Assert.NotNull(GameSettings.Global.LoadingTexture);
+                MainMenuScreen menu = game.ScreenManager.GetScreens().OfType<MainMenuScreen>().Single();
+                Assert.Equal(new[] { typeof(ApsPivot), typeof(RatePivot), typeof(LogoPivot), typeof(PuzzlesPivot) },
+                    MenuTests.Categories(menu).Select(c => c.GetType()));
             });
         }
     }

@@ -187,6 +187,8 @@ namespace Arranger
                             if (data != null && data.Length > 5 && data.Substring(0, 5) == "anim_")
                                 data = "";
                             int points = reader.ReadInt32();
+                            long dateTicks = reader.ReadInt64();
+                            bool isOnline = reader.ReadBoolean();
                             // Files of version 1000 stored points as ticks; they are converted to
                             // milliseconds, and an int.MaxValue entry is dropped. For example,
                             // 50,000,000 ticks becomes 5000 ms, which is then stored as -5000.
@@ -198,8 +200,6 @@ namespace Arranger
                                     points = (int)TimeSpan.FromTicks(points).TotalMilliseconds;
                             }
 
-                            long dateTicks = reader.ReadInt64();
-                            bool isOnline = reader.ReadBoolean();
                             // Points are kept negative so that a shorter time ranks higher; a
                             // stored 5000 becomes -5000.
                             if (points > 0)
@@ -297,7 +297,7 @@ namespace Arranger
 
                 try
                 {
-                    ScreenManager.AchievementManager.Read(reader);
+                    ScreenManager.AchievementManager.LoadFromSavedData(ScreenManager.AchievementManager.Read(reader));
                 }
                 catch
                 {
@@ -700,13 +700,12 @@ namespace Arranger
                 GameplayScreen.turn_puzzlePieceIndex = new List<int>();
             GameplayScreen.turn_puzzlePieceIndex.Clear();
 
-            // The turn string is converted back to bytes with the StreamWriter's default UTF-8
-            // encoding, and the bytes are then read as binary. This only round-trips if
-            // Turn_WriteValuesToDataString produced that string the same way.
+            // The turn string is converted back to bytes with Latin-1, one byte per character, as
+            // Turn_WriteValuesToDataString made it, and the bytes are then read as binary.
             if (data != null && data.Trim().Length > 1)
                 using (MemoryStream stream = new MemoryStream())
                 {
-                    using (StreamWriter writer = new StreamWriter(stream))
+                    using (StreamWriter writer = new StreamWriter(stream, System.Text.Encoding.Latin1))
                     {
                         writer.Write(data);
                         writer.Flush();
@@ -833,10 +832,9 @@ namespace Arranger
 
                     stream.Flush();
                     stream.Position = 0;
-                    // The bytes are decoded as text with StreamReader's default UTF-8. Byte
-                    // sequences that are not valid UTF-8 get replaced, so a round trip of the
-                    // binary data is not guaranteed.
-                    using (StreamReader sReader = new StreamReader(stream))
+                    // The bytes are decoded as text with Latin-1, one character per byte, so every
+                    // byte comes back.
+                    using (StreamReader sReader = new StreamReader(stream, System.Text.Encoding.Latin1))
                     {
                         dataString = sReader.ReadToEnd();
                     }

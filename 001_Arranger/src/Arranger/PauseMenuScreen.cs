@@ -198,8 +198,8 @@ namespace Arranger
 		/// </summary>
 		protected void ResetPuzzle()
 		{
-			MessageBox.Show(StringsBase.Get("msg_surewantresetpuzzle_title"),
-				StringsBase.Get("msg_surewantresetpuzzle_text"), delegate(object s, MessageBoxEventArgs args)
+			MessageBox.Show(StringsBase.Get("msg_surewantresetpuzzle_text"),
+				StringsBase.Get("msg_surewantresetpuzzle_title"), delegate(object s, MessageBoxEventArgs args)
 				{
 					if (args.Result == MessageBoxResult.OK)
 						ResetMessageBoxAccepted(this, new PlayerIndexEventArgs(GameSettings.Global.Host));

@@ -34,12 +34,13 @@ namespace SharedClasses
         }
 
         /// <summary>
-        /// The web service call that is running; none (the default) when no call is.
+        /// The web service call that is running; none when no call is. getuser comes first, as
+        /// the sign-in screen takes the enum's default value for the running user fetch.
         /// </summary>
         public enum WebServiceUserAction
         {
-            none,
             getuser,
+            none,
             signin,
             signout,
             createuser,
@@ -168,7 +169,7 @@ namespace SharedClasses
 
         public MexondGamesServices.GlobalServices GlobalServices;
 
-        public WebServiceUserAction CurrentWebServiceUserAction { get; private set; }
+        public WebServiceUserAction CurrentWebServiceUserAction { get; private set; } = WebServiceUserAction.none;
 
         public UserData OnlineUser;
         public int OnlineUserID;

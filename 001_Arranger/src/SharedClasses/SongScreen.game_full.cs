@@ -15,9 +15,9 @@ namespace SharedClasses
     using System;
 
     /// <summary>
-    /// Shared sign-in screen. Two button sets share one layout: the login set fades in while a
-    /// web-service user action is pending (loginMode_alpha) and the retry set fades out; input is
-    /// accepted only when a set's alpha is exactly 1.
+    /// Shared sign-in screen. Two button sets share one layout: the login set fades in unless the
+    /// user is being fetched (loginMode_alpha) and the retry set fades out; input is accepted
+    /// only when a set's alpha is exactly 1.
     /// </summary>
     internal abstract class LoginScreenBase : UserScreenBase
     {
@@ -81,8 +81,8 @@ namespace SharedClasses
                 this.buttons_retry[2].FontScale = this.fontScale;
             }
             MinetixGamesServiceReference.UserData onlineUser = GameSettings.Global.GetOnlineUser();
-            // Fetches the user only when an action is already set and no online user is cached, so
-            // opening the screen does not fire a second request while one is in flight.
+            // Fetches the user only when no user fetch (the enum's default value) is running and no
+            // online user is cached, so opening the screen does not fire a second request.
             if ((GameSettings.Global.CurrentWebServiceUserAction != default(GameSettingsBase.WebServiceUserAction)) && (onlineUser == null))
             {
                 GameSettings.Global.GlobalServices_GetUser();
@@ -244,8 +244,8 @@ namespace SharedClasses
         {
             base.Update(elapsedTime, otherScreenHasFocus, coveredByOtherScreen);
             MinetixGamesServiceReference.UserData onlineUser = GameSettings.Global.GetOnlineUser();
-            // With no pending action (the default value) both panels fade out at one unit per
-            // second; this is why neither set takes input then.
+            // While the user is fetched (the default value) both panels fade out at one unit per
+            // second, so neither set takes input then.
             if (GameSettings.Global.CurrentWebServiceUserAction == default(GameSettingsBase.WebServiceUserAction))
             {
                 this.loginMode_alpha = Math.Max((float) 0f, (float) (this.loginMode_alpha - elapsedTime));
@@ -253,8 +253,7 @@ namespace SharedClasses
             }
             else
             {
-                // While an action is pending, the retry panel fades out and the login panel fades
-                // in over one second.
+                // Otherwise the retry panel fades out and the login panel fades in over one second.
                 if (this.retryMode_alpha > 0f)
                 {
                     this.retryMode_alpha = Math.Max((float) 0f, (float) (this.retryMode_alpha - elapsedTime));

@@ -181,7 +181,7 @@ namespace Arranger.PivotMenuSystem
 
             // Draws the bottom bar 35 scaled pixels tall, spanning the same 14-pixel inset as the
             // panel and ending 14 pixels above the card's bottom.
-            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(w * 0.5f * scale, (h * 1 - 14) * scale - addH * 0.5f), blank_srcRec, color, 0, origin, new Vector2((w - 28) * scale, addH), SpriteEffects.None, 0, 1);
+            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(w * 0.5f * scale, (h * 1 - 14) * scale - addH * 0.5f), blank_srcRec, color, 0, origin, new Vector2((w - 28) * scale, addH) / blank_srcRec.Width, SpriteEffects.None, 0, 1);
             // The button icon is placed at 85% of the card width, on the right side of the bar.
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(backSourceRectangle.Width * 0.85f * scale, (h * 1 - 14) * scale - addH * 0.5f), menuitem_supportbtn_srcRec, color, 0, new Vector2(menuitem_supportbtn_srcRec.Width * 0.5f, menuitem_supportbtn_srcRec.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
             str = "READ MORE";

@@ -111,7 +111,7 @@ namespace Arranger.PivotMenuSystem
             {
                 this.alpha = 0;
             }
-            // A null result means the online fetch failed, so only the primary board shows the
+            // A null result means no online board came back, so only the primary board shows the
             // local scores in their place.
             if (e == null || e.leaderboardScores == null)
             {
@@ -159,7 +159,7 @@ namespace Arranger.PivotMenuSystem
                     {
                         name = SharedClasses.StringsBase.Get("leaderboard_tit_weekly");
                     }
-                    else if (scope == LeaderboardScope.Daily)
+                    else if (scope == LeaderboardScope.Daily || scope == LeaderboardScope.DayUserWorldWide)
                     {
                         name = SharedClasses.StringsBase.Get("leaderboard_tit_daily");
                     }

@@ -198,7 +198,7 @@ namespace Arranger.PivotMenuSystem
         void reset_Selected(object sender, EventArgs e)
         {
             AudioManagerBase.PlayCue(SoundType.SFX, SoundName.menu_select);
-            SharedClasses.MessageBox.Show(SharedClasses.StringsBase.Get("msg_surewantresetpuzzle_title"), SharedClasses.StringsBase.Get("msg_surewantresetpuzzle_text"), (object s,MessageBoxEventArgs args) => { if (args.Result == MessageBoxResult.OK) { ResetMessageBoxAccepted ( this, new PlayerIndexEventArgs(GameSettings.Global.Host)); } }, MessageBoxButton.OKCancel);
+            SharedClasses.MessageBox.Show(SharedClasses.StringsBase.Get("msg_surewantresetpuzzle_text"), SharedClasses.StringsBase.Get("msg_surewantresetpuzzle_title"), (object s,MessageBoxEventArgs args) => { if (args.Result == MessageBoxResult.OK) { ResetMessageBoxAccepted ( this, new PlayerIndexEventArgs(GameSettings.Global.Host)); } }, MessageBoxButton.OKCancel);
         }
 
         protected void ResetMessageBoxAccepted(object sender, PlayerIndexEventArgs e)
