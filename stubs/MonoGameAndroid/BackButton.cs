@@ -1,7 +1,8 @@
 // Stand-in for the way MonoGame's Android build hands the device's Back key to the game: as the
 // GamePad's Back button (Buttons.Back). DesktopGL's GamePad reads SDL game controllers, so the
-// device's Back key is an SDL virtual game controller whose one button is mapped to "back". The
-// Host presses it with the keyboard's Escape key; a test may press it too.
+// device's Back key is an SDL virtual game controller whose fifth button is "back", as newer SDL
+// maps a virtual controller's buttons by itself (a, b, x, y, back) and as the mapping added here
+// tells older SDL. The Host presses it with the keyboard's Escape key; a test may press it too.
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -12,6 +13,7 @@ namespace Microsoft.Xna.Framework
     {
         const string Sdl = "libSDL2-2.0.so.0";
         const int GameControllerType = 1;
+        const int Back = 4;
 
         [DllImport(Sdl, CallingConvention = CallingConvention.Cdecl)]
         static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
@@ -50,10 +52,10 @@ namespace Microsoft.Xna.Framework
             {
                 return;
             }
-            int index = SDL_JoystickAttachVirtual(GameControllerType, 0, 1, 0);
+            int index = SDL_JoystickAttachVirtual(GameControllerType, 0, Back + 1, 0);
             byte[] guid = new byte[33];
             SDL_JoystickGetGUIDString(SDL_JoystickGetDeviceGUID(index), guid, guid.Length);
-            SDL_GameControllerAddMapping(Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(guid).TrimEnd('\0') + ",Back key,back:b0,\0"));
+            SDL_GameControllerAddMapping(Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(guid).TrimEnd('\0') + ",Back key,back:b" + Back + ",\0"));
             joystick = SDL_JoystickOpen(index);
         }
 
@@ -62,7 +64,7 @@ namespace Microsoft.Xna.Framework
         {
             if (joystick != IntPtr.Zero)
             {
-                SDL_JoystickSetVirtualButton(joystick, 0, (byte)(down ? 1 : 0));
+                SDL_JoystickSetVirtualButton(joystick, Back, (byte)(down ? 1 : 0));
             }
         }
     }

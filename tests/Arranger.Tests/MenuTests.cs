@@ -122,9 +122,8 @@ namespace Arranger.Tests
         }
 
         /// <summary>
-        /// A quick tap: pressed and lifted at one point between two updates, which the touch panel
-        /// reports as a press and then a release. (A slow game catching up runs many updates at
-        /// once, and a press held over a second of them is a hold, not a tap.)
+        /// A tap: pressed in one update, lifted in the next, at one point. (A slow game catching up
+        /// runs many updates at once, and a press held over a second of them is a hold.)
         /// </summary>
         void Tap(Vector2 at)
         {
@@ -132,10 +131,30 @@ namespace Arranger.Tests
             game.Run(() =>
             {
                 addTouch.Invoke(null, new object[] { id, TouchLocationState.Pressed, at, false });
-                addTouch.Invoke(null, new object[] { id, TouchLocationState.Released, at, false });
+                game.Game.Components.Add(new Lift(game.Game, id, at));
             });
+            game.WaitUntil(() => !game.Game.Components.OfType<Lift>().Any());
             Frame();
-            Frame();
+        }
+
+        /// <summary>Lifts the finger on the update after the one that pressed it.</summary>
+        sealed class Lift : GameComponent
+        {
+            readonly int id;
+            readonly Vector2 at;
+
+            public Lift(Game game, int _id, Vector2 _at) : base(game)
+            {
+                id = _id;
+                at = _at;
+                UpdateOrder = int.MaxValue;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                addTouch.Invoke(null, new object[] { id, TouchLocationState.Released, at, false });
+                Game.Components.Remove(this);
+            }
         }
 
         void Tap(PivotMenuItem item)

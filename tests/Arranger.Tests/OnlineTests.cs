@@ -363,6 +363,20 @@ namespace Arranger.Tests
         }
 
         [Fact]
+        public void EmailsNamesAndPasswordsAreCheckedCharacterByCharacter()
+        {
+            Assert.True(Settings.IsValidEmail("ann.lee+x@mail.example.com"));
+            foreach (string email in new[] { null, "", "ann", "ann@", "@mail.com", "ann@mail", "ann@.com", "ann@mail.", "a@b@c.com", "ann lee@mail.com" })
+                Assert.False(Settings.IsValidEmail(email), email);
+            Assert.False(GameSettingsBase.ContainsIlligalUsernameCharacter("Ann1970"));
+            Assert.True(GameSettingsBase.ContainsIlligalUsernameCharacter("ann_1970") && GameSettingsBase.ContainsIlligalUsernameCharacter("Anné"));
+            Assert.False(GameSettingsBase.ContainsIlligalPasswordCharacter("p4SS" + Settings.password_AllowedSpecialCharacters));
+            Assert.True(GameSettingsBase.ContainsIlligalPasswordCharacter("pass word") && GameSettingsBase.ContainsIlligalPasswordCharacter("pass,1"));
+            Assert.False(GameSettingsBase.ContainsIlligalEmailCharacter("a.b-c+d_e@x.y"));
+            Assert.True(GameSettingsBase.ContainsIlligalEmailCharacter("a,b@x.y"));
+        }
+
+        [Fact]
         public void ServiceCallsShowTheirActionUntilAllAreAnsweredAndReportFailures()
         {
             UserData me = NewUser("pass1");
@@ -521,8 +535,14 @@ namespace Arranger.Tests
         TilesToolPanel OpenBattle(int turnId)
         {
             game.Run(() => game.ScreenManager.AddScreen(new LoadingScreen(GameSettings.PuzzleLists[0].PuzzleItems[0], false, turnId, 0)));
-            GameplayScreen play = WaitForBattle(turnId);
-            return game.Run(() => (TilesToolPanel)Get<ToolPanels>(play, "toolPanels")[0]);
+            WaitForBattle(turnId);
+            return Panel();
+        }
+
+        /// <summary>The battle's piece panel; the screen makes a new one whenever it lays the board out.</summary>
+        TilesToolPanel Panel()
+        {
+            return game.Run(() => (TilesToolPanel)Get<ToolPanels>(game.ScreenManager.GetScreens().OfType<GameplayScreen>().Single(), "toolPanels")[0]);
         }
 
         static int[] Board()
@@ -530,26 +550,20 @@ namespace Arranger.Tests
             return GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles.SelectMany(column => column).ToArray();
         }
 
-        [Fact]
-        public void BattleTurnScoresTheRightPiecesDropsTheWrongOnesAndTheOpponentPlaysOnThatBoard()
+        /// <summary>
+        /// Places the turn's pieces as the panel's drop does, the first one home and turned
+        /// upright, each other one into the first free cell not its own, then sends the turn.
+        /// </summary>
+        int[] PlayTurn(TilesToolPanel panel)
         {
-            UserData me = NewUser("pass1"), other = NewUser("pass1");
-            int id = NewGame(me, other, PuzzleName(0));
-            SignInAs(me, "pass1");
-            TilesToolPanel panel = OpenBattle(id);
             int[] turn = null;
-            Point right = Point.Zero;
             game.Run(() =>
             {
                 int free = panel.TileList.Count;
                 turn = GameplayScreen.turn_puzzlePieceIndex.ToArray();
                 Assert.Equal(Math.Min(6, Math.Max(1, free / 5)), turn.Length);
                 Assert.True(turn.Length > 1 && turn.All(panel.TileList.Contains));
-
-                // The first piece goes home, turned upright; the others each into the first free
-                // cell not theirs.
-                right = GameplayScreen.PictureTiles[turn[0]].TilePosition;
-                GameplayScreen.SelectedCordinates = right;
+                GameplayScreen.SelectedCordinates = GameplayScreen.PictureTiles[turn[0]].TilePosition;
                 panel.AddImage(turn[0]);
                 GameplayScreen.PictureTiles[turn[0]].Rotation = 0f;
                 Point[] cells = Enumerable.Range(0, Board().Length).Select(i => new Point(i / GameSettings.GridSize.Y, i % GameSettings.GridSize.Y)).ToArray();
@@ -562,22 +576,30 @@ namespace Arranger.Tests
             });
             game.WaitUntil(() => GameplayScreen.turn_playButton_alpha == 1f);
             game.Run(() => GameplayScreen.turn_playBtnClicked = true);
-            game.WaitUntil(() => Idle && Settings.Turn_CurrentData.turnInfo.nextupUserID == other.UserID);
+            game.WaitUntil(() => Idle && Settings.Turn_CurrentData.turnInfo.nextupUserID > 0 && Settings.Turn_CurrentData.turnInfo.nextupUserID != Settings.OnlineUserID);
+            return turn;
+        }
 
+        [Fact]
+        public void BattleTurnScoresTheRightPiecesDropsTheWrongOnesAndTheOpponentPlaysOnThatBoard()
+        {
+            UserData me = NewUser("pass1"), other = NewUser("pass1");
+            int id = NewGame(me, other, PuzzleName(0));
+            SignInAs(me, "pass1");
+            int[] turn = PlayTurn(OpenBattle(id));
+            Point right = game.Run(() => GameplayScreen.PictureTiles[turn[0]].TilePosition);
             TurnData sent = ServerGame(other, id);
-            Assert.Equal(new[] { 1, 0 }, sent.turnInfo.scores);
-            Assert.Equal(new[] { 1, 0 }, Settings.Turn_CurrentData.turnInfo.scores);
+            Assert.True(sent.turnInfo.nextupUserID == other.UserID && sent.turnInfo.scores.SequenceEqual(new[] { 1, 0 }));
             game.Run(() => Assert.Equal(new[] { turn[0] }, Board().Where(t => t >= 0)));
             ToMainMenu();
 
             // The opponent sees the battle under "my turn" and gets the board as it was sent.
             SignInAs(other, "pass1");
             Assert.Contains(id, game.Run(() => Settings.Turn_MyTurn.Select(t => t.turnID)));
-            panel = OpenBattle(id);
+            TilesToolPanel panel = OpenBattle(id);
             game.Run(() =>
             {
                 Assert.Equal(new[] { turn[0] }, Board().Where(t => t >= 0));
-                Assert.Equal(turn[0], GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[right.X][right.Y]);
                 Assert.Subset(new HashSet<int>(GameplayScreen.turn_puzzlePieceIndex), new HashSet<int>(turn.Skip(1)));
 
                 // Only the turn's pieces move: the piece placed before stays where it is.
@@ -585,8 +607,15 @@ namespace Arranger.Tests
                 panel.AddImage(GameplayScreen.turn_puzzlePieceIndex[0]);
                 Assert.Equal(turn[0], GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[right.X][right.Y]);
                 Assert.Contains(GameplayScreen.turn_puzzlePieceIndex[0], panel.TileList);
+            });
+            PlayTurn(panel);
+            sent = ServerGame(me, id);
+            Assert.True(sent.turnInfo.nextupUserID == me.UserID && sent.turnInfo.scores.SequenceEqual(new[] { 1, 1 }));
 
-                // A turn gets a fifth of the pieces left, at least one and at most six.
+            // A turn gets a fifth of the pieces left, at least one and at most six.
+            panel = Panel();
+            game.Run(() =>
+            {
                 MethodInfo pick = typeof(GameplayScreen).GetMethod("TrySetRandomMultiplayerTiles", BindingFlags.Instance | BindingFlags.NonPublic);
                 foreach (int left in new[] { panel.TileList.Count, 4 })
                 {
