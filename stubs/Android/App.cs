@@ -63,11 +63,42 @@ namespace Android.App
             }
         }
 
-        // The app keeps running behind the launcher; this device has no launcher to show.
+        bool paused;
+
+        // The app keeps running behind the launcher, which this device has none of to show: as on
+        // a device, the activity is paused until the user comes back to it (PerformResume).
         public bool MoveTaskToBack(bool nonRoot)
         {
             Console.WriteLine("[Android] MoveTaskToBack: the app goes to the background.");
+            if (!paused)
+            {
+                paused = true;
+                OnPause();
+            }
             return true;
+        }
+
+        /// <summary>
+        /// What Android calls when the user comes back to a paused app: the Host calls it when the
+        /// user touches the app's window. Returns whether the app was paused.
+        /// </summary>
+        public bool PerformResume()
+        {
+            if (!paused)
+            {
+                return false;
+            }
+            paused = false;
+            OnResume();
+            return true;
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
         }
 
         class DeviceWindowManager : IWindowManager

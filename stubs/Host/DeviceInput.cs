@@ -4,7 +4,8 @@
 // (internal) AddEvent as a mouse touch, the way MonoGame's Windows platform does. Escape is the
 // Back key (BackButton). F2 turns the device a quarter: the display's rotation steps on and its
 // width and height swap, which the game reads on its next update. SDL's events are watched as
-// they arrive, rather than polled, so that a short click is not missed.
+// they arrive, rather than polled, so that a short click is not missed. A touch on the window of
+// an app in the background brings it back, as reopening the app does, and goes no further.
 using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -36,6 +37,7 @@ namespace Host
         static EventFilter watch;
         static Action<int, TouchLocationState, Vector2, bool> addEvent;
         static Android.App.Activity device;
+        static bool resumingTouch;
 
         public static void Start(Android.App.Activity activity)
         {
@@ -52,7 +54,16 @@ namespace Host
         static int OnEvent(IntPtr userData, IntPtr sdlEvent)
         {
             uint type = (uint)Marshal.ReadInt32(sdlEvent, 0);
-            if (type == MouseButtonDown || type == MouseButtonUp)
+            if (type == MouseButtonDown && device.PerformResume())
+            {
+                resumingTouch = true;
+            }
+            else if (resumingTouch && (type == MouseMotion || type == MouseButtonUp))
+            {
+                // The rest of the touch that brought the app back stays out of the game.
+                resumingTouch = type == MouseMotion;
+            }
+            else if (type == MouseButtonDown || type == MouseButtonUp)
             {
                 // SDL_MouseButtonEvent: type, timestamp, windowID, which, button, state, clicks, padding, x, y.
                 if (Marshal.ReadByte(sdlEvent, 16) == LeftButton)

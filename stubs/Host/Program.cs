@@ -45,12 +45,31 @@ namespace Host
                 Game game = Arranger.GameSettings.Global.Game;
                 ((GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceManager))).IsFullScreen = false;
                 game.Window.IsBorderless = true;
+                game.Components.Add(new ScreenCorner(game));
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
                 DeviceInput.Start(activity);
             };
 
             activity.PerformCreate(null);
+        }
+
+        // When the device turns, the game gives its window the other size and MonoGame keeps the
+        // window's centre where it was, which moves it off the screen's corner. The device's
+        // screen stays at the corner, so the window goes back there.
+        sealed class ScreenCorner : GameComponent
+        {
+            public ScreenCorner(Game game) : base(game)
+            {
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (Game.Window.Position != Point.Zero)
+                {
+                    Game.Window.Position = Point.Zero;
+                }
+            }
         }
     }
 }

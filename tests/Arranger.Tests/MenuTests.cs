@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Android.Views;
 using Arranger.PivotMenuSystem;
 using FloodedRenderEngine.Drawing;
@@ -444,58 +443,38 @@ namespace Arranger.Tests
             Assert.Equal(1, game.Run(() => game.ScreenManager.NrOfScreens()));
         }
 
-        #region SDL window events
-
-        [DllImport("libSDL2-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
-        static extern uint SDL_GetWindowID(IntPtr window);
-
-        [DllImport("libSDL2-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
-        static extern int SDL_PushEvent(byte[] sdlEvent);
-
-        /// <summary>The window losing or gaining the focus, as the desktop reports it to the game.</summary>
-        void Focus(bool gained)
-        {
-            uint window = game.Run(() => SDL_GetWindowID(game.Game.Window.Handle));
-            byte[] sdlEvent = new byte[56];
-            BitConverter.GetBytes(0x200u).CopyTo(sdlEvent, 0);
-            BitConverter.GetBytes(window).CopyTo(sdlEvent, 8);
-            sdlEvent[12] = (byte)(gained ? 12 : 13);
-            SDL_PushEvent(sdlEvent);
-        }
-
-        #endregion
-
         [Fact]
         public void LeaveTheGame_BackMovesTheTaskBack_DeactivatingSaves()
         {
             MainMenuScreen menu = MainMenu();
             game.Run(() => BackButton.Attach());
             Frame();
-            string back = Console(() =>
-            {
-                game.Run(() => BackButton.Set(true));
-                Frame();
-                game.Run(() => BackButton.Set(false));
-                Frame();
-            });
-            Assert.Contains("MoveTaskToBack", back);
-            Assert.Same(menu, MainMenu());
-
             float sfx = GameSettings.Global.sfxVolume;
             try
             {
                 game.Run(() => GameSettings.Global.sfxVolume = 0.05f);
-                Focus(false);
-                game.WaitUntil(() => !game.Game.IsActive);
+                // A short press: down and up before the game's next update.
+                string back = Console(() =>
+                {
+                    game.Run(() =>
+                    {
+                        BackButton.Set(true);
+                        BackButton.Set(false);
+                    });
+                    game.WaitUntil(() => !game.Game.IsActive);
+                });
+                Assert.Contains("MoveTaskToBack", back);
                 string file = Directory.GetFiles(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "ArrangerAvatar_settings.dat", SearchOption.AllDirectories).Single();
                 Assert.Equal(0.05f, BitConverter.ToSingle(File.ReadAllBytes(file), 8));
             }
             finally
             {
-                Focus(true);
+                // The user touches the window again, which the Host hands on as this.
+                game.Run(() => Microsoft.Xna.Framework.Game.Activity.PerformResume());
                 game.WaitUntil(() => game.Game.IsActive);
                 game.Run(() => GameSettings.Global.sfxVolume = sfx);
             }
+            Assert.Same(menu, MainMenu());
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Threading;
 using MexondGamesServices;
 using MexondGamesServices.MexondGamesServiceReference;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 using SharedClasses;
 using SharedClasses.Helpers;
 using SharedClasses.PivotMenuSystem;
@@ -26,6 +27,7 @@ namespace Arranger.Tests
         readonly GameFixture game;
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
+        int expected;
 
         public OnlineTests(GameFixture _game)
         {
@@ -125,14 +127,22 @@ namespace Arranger.Tests
             Tap(screen, Get<ButtonsHelper>(screen, "buttons")[button].TouchArea);
         }
 
-        /// <summary>Waits until a dialog has shown the text and has been closed.</summary>
+        /// <summary>
+        /// Waits until a dialog shown since the last one expected has shown the text and has been
+        /// closed, and the game's text field has taken its answer: the field's dialog runs its
+        /// button after it has printed its end of input.
+        /// </summary>
         void Expect(string text)
         {
             game.WaitUntil(() =>
             {
                 string shown = log.ToString();
-                int at = shown.LastIndexOf(text, StringComparison.Ordinal);
-                return at >= 0 && shown.IndexOf("[Android] End of input", at, StringComparison.Ordinal) >= 0;
+                int at = shown.IndexOf(text, expected, StringComparison.Ordinal);
+                int end = at < 0 ? -1 : shown.IndexOf("[Android] End of input", at, StringComparison.Ordinal);
+                if (end < 0 || Input_MessageBox.IsOpen)
+                    return false;
+                expected = end + 1;
+                return true;
             });
         }
 
@@ -578,6 +588,61 @@ namespace Arranger.Tests
             game.Run(() => GameplayScreen.turn_playBtnClicked = true);
             game.WaitUntil(() => Idle && Settings.Turn_CurrentData.turnInfo.nextupUserID > 0 && Settings.Turn_CurrentData.turnInfo.nextupUserID != Settings.OnlineUserID);
             return turn;
+        }
+
+        /// <summary>A finger pressed, moved and lifted, each step read on a frame of its own.</summary>
+        void Drag(Vector2 from, Vector2 to)
+        {
+            MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, null,
+                new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+            foreach ((TouchLocationState state, Vector2 at) in new[] { (TouchLocationState.Pressed, from), (TouchLocationState.Moved, to), (TouchLocationState.Released, to) })
+            {
+                game.Run(() => addTouch.Invoke(null, new object[] { 2000, state, at, false }));
+                Frame();
+            }
+        }
+
+        /// <summary>Lets at least one whole update pass.</summary>
+        void Frame()
+        {
+            float time = game.Run(() => Settings.TotalElapsedTime);
+            game.WaitUntil(() => Settings.TotalElapsedTime > time);
+        }
+
+        [Fact]
+        public void WhileTheOpponentIsUpThePiecesStayAndBackOpensThePauseMenuWhoseHomeLeavesTheBattle()
+        {
+            UserData me = NewUser("pass1"), other = NewUser("pass1");
+            int id = NewGame(me, other, PuzzleName(0));
+            SignInAs(me, "pass1");
+            PlayTurn(OpenBattle(id));
+            GameplayScreen play = game.Run(() => game.ScreenManager.GetScreens().OfType<GameplayScreen>().Single());
+            game.WaitUntil(() => !GameplayScreen.stringMessageOn);
+
+            // Dragging the panel's first piece (slot 0 holds the turn button) onto an empty cell places nothing.
+            int[] board = game.Run(Board);
+            TilesToolPanel panel = Panel();
+            Vector2 slot = game.Run(() =>
+            {
+                object[] args = { 1, 0f, 0f, Vector2.Zero, 0f };
+                typeof(TilesToolPanel).GetMethod("GetTilePos", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, args);
+                return (Vector2)args[3];
+            });
+            Point empty = game.Run(() => new Point(Array.IndexOf(Board(), -1) / GameSettings.GridSize.Y, Array.IndexOf(Board(), -1) % GameSettings.GridSize.Y));
+            Drag(slot, game.Run(() => (new Vector2(empty.X * GameSettings.TileSize.X, empty.Y * GameSettings.TileSize.Y) - GameplayScreen.Camera.Position)
+                * GameplayScreen.Camera.Zoom.X + GameplayScreen.Camera.ScreenCenter));
+            game.Run(() => Assert.Equal(board, Board()));
+
+            game.Run(() => BackButton.Attach());
+            Frame();
+            game.Run(() =>
+            {
+                BackButton.Set(true);
+                BackButton.Set(false);
+            });
+            PauseMenuScreen pause = WaitForScreen<PauseMenuScreen>();
+            Tap(pause, Get<Rectangle>(pause, "home_btnRec"));
+            game.WaitUntil(() => !game.ScreenManager.GetScreens().Contains(play));
         }
 
         [Fact]

@@ -1167,12 +1167,12 @@ namespace Arranger
                                 }
                             }
                         }
-                        else
-                        {
-                            toolBarHandledInput = true;
-                            isTouchingMenu = true;
-                            mouseDownPosition = Vector2.Zero;
-                        }
+                    }
+                    else
+                    {
+                        toolBarHandledInput = true;
+                        isTouchingMenu = true;
+                        mouseDownPosition = Vector2.Zero;
                     }
 
                     // Remembers whether the latest press started on the grid, which the tap test
