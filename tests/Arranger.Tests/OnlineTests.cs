@@ -109,8 +109,13 @@ namespace Arranger.Tests
             });
         }
 
+        /// <summary>
+        /// A tap on the screen's area once every service call is answered: the user screens take
+        /// no tap while one runs, and a slow frame can bring a screen on before its calls return.
+        /// </summary>
         void Tap(GameScreenBase screen, Rectangle area)
         {
+            game.WaitUntil(() => Idle);
             Tap(screen.HandleInput, area.Center.ToVector2());
         }
 
