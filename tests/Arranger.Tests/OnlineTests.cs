@@ -89,11 +89,17 @@ namespace Arranger.Tests
             return screen;
         }
 
-        /// <summary>A tap, handed to the screen as the game's input.</summary>
+        /// <summary>
+        /// A tap, handed to the screen as the game's input on a frame when every service call is
+        /// answered: the user screens and the battles list take no tap while one runs, and a slow
+        /// frame can bring a screen on before its calls return.
+        /// </summary>
         void Tap(Action<InputState> handleInput, Vector2 at)
         {
-            game.Run(() =>
+            game.WaitUntil(() =>
             {
+                if (!Idle)
+                    return false;
                 InputState input = Settings.GetInputState();
                 input.NewClick = true;
                 input.ClickPosition = at;
@@ -106,16 +112,12 @@ namespace Arranger.Tests
                 {
                     input.NewClick = false;
                 }
+                return true;
             });
         }
 
-        /// <summary>
-        /// A tap on the screen's area once every service call is answered: the user screens take
-        /// no tap while one runs, and a slow frame can bring a screen on before its calls return.
-        /// </summary>
         void Tap(GameScreenBase screen, Rectangle area)
         {
-            game.WaitUntil(() => Idle);
             Tap(screen.HandleInput, area.Center.ToVector2());
         }
 
