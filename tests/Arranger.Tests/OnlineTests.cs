@@ -27,6 +27,7 @@ namespace Arranger.Tests
         readonly GameFixture game;
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out;
+        readonly TextWriter shared;
         int expected;
 
         public OnlineTests(GameFixture _game)
@@ -35,7 +36,7 @@ namespace Arranger.Tests
             game.WaitUntil(() => game.ScreenManager != null && game.ScreenManager.GetScreens().Any(s => s is MainMenuScreen)
                 && !game.ScreenManager.GetScreens().Any(s => s is LogoScreen), 60);
             ToMainMenu();
-            Console.SetOut(TextWriter.Synchronized(log));
+            Console.SetOut(shared = TextWriter.Synchronized(log));
         }
 
         public void Dispose()
@@ -46,6 +47,13 @@ namespace Arranger.Tests
         }
 
         #region Helpers
+
+        /// <summary>What the game has written so far; the dialogs write from threads of their own.</summary>
+        string Shown()
+        {
+            lock (shared)
+                return log.ToString();
+        }
 
         static GameSettings Settings
         {
@@ -143,7 +151,7 @@ namespace Arranger.Tests
         {
             game.WaitUntil(() =>
             {
-                string shown = log.ToString();
+                string shown = Shown();
                 int at = shown.IndexOf(text, expected, StringComparison.Ordinal);
                 int end = at < 0 ? -1 : shown.IndexOf("[Android] End of input", at, StringComparison.Ordinal);
                 if (end < 0 || Input_MessageBox.IsOpen)
@@ -351,13 +359,13 @@ namespace Arranger.Tests
             ForgotPasswordEventHandler heard = (sender, e) => answer = e;
             Settings.GlobalServices.ForgotPasswordCompletedEvent += heard;
             Fill(forgot, 0, user.UserName);
-            int sent = log.ToString().Length;
+            int sent = Shown().Length;
             Press(forgot, 0);
             game.WaitUntil(() => answer != null && !Get<bool>(forgot, "processingRequest"));
             Settings.GlobalServices.ForgotPasswordCompletedEvent -= heard;
             Thread.Sleep(200);
             Assert.Null(answer.error);
-            Assert.DoesNotContain("[Android] Dialog", log.ToString().Substring(sent));
+            Assert.DoesNotContain("[Android] Dialog", Shown().Substring(sent));
 
             Fill(forgot, 0, "nobody" + user.UserName);
             Press(forgot, 0);
@@ -444,7 +452,7 @@ namespace Arranger.Tests
             Console.SetIn(new StringReader("nobody@example.com\n1\n1\n"));
             TapItem(rows[0]);
             game.WaitUntil(() => screen.IsExiting);
-            string shown = log.ToString();
+            string shown = Shown();
             Assert.Contains("nobody@example.com", shown.Substring(shown.LastIndexOf("[Android] StartActivity: action=android.intent.action.SEND", StringComparison.Ordinal)));
 
             screen = Push(new FriendsScreen(true));
