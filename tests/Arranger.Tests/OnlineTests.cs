@@ -479,7 +479,9 @@ namespace Arranger.Tests
 
             BattlesPivotItem battle = (BattlesPivotItem)lists[0][0];
             TapItem(battle);
-            game.WaitUntil(() => !Get<bool>(battle, "isRotating"));
+            // A frame draws the items before it turns them, so the play button is drawn on the
+            // frame after the turn ends.
+            game.WaitUntil(() => !Get<bool>(battle, "isRotating") && Get<Vector2>(battle, "playBtnPos") != Vector2.Zero);
             TapItem(battle, "playBtnPos");
             WaitForBattle(mine);
         }
