@@ -399,6 +399,8 @@ namespace Arranger.Tests
             Assert.True(GameSettingsBase.ContainsIlligalPasswordCharacter("pass word") && GameSettingsBase.ContainsIlligalPasswordCharacter("pass,1"));
             Assert.False(GameSettingsBase.ContainsIlligalEmailCharacter("a.b-c+d_e@x.y"));
             Assert.True(GameSettingsBase.ContainsIlligalEmailCharacter("a,b@x.y"));
+            // Where a phone number may stand for the e-mail, one with its country code passes.
+            Assert.True(Input_MessageBox.ValidateCharSet("+46 70-123 45 67", Input_MessageBox.CharacterSet.emailorphone, false));
         }
 
         [Fact]

@@ -236,10 +236,29 @@ namespace Arranger.Tests
             CloseAll();
             game.Run(() => Settings.LocalScores[unplayed.Name].Clear());
 
-            Win(Puzzle("anim_21_120"), 900);
+            // The won puzzle's info screen is open while it is played. Its empty pages (no buttons,
+            // no rivals' or friends' scores yet) take no room, nor does the scroll count them.
+            PuzzleListItem played = Puzzle("anim_21_120");
+            game.Run(() => game.ScreenManager.AddScreen(new PuzzleInfoScreen(played, true)));
+            Board("leaderboard_tit_local");
+            PuzzleInfoScreen info = game.Run(() => Screen<PuzzleInfoScreen>());
+            game.Run(() => info.ResolutionChanged());
+            game.WaitUntil(() => !(bool)Field(info, "refresh_TotalWidth_ad") && !(bool)Field(info, "refresh_TotalWidth"));
+            game.Run(() =>
+            {
+                float spacing = (float)Field(info, "spacing");
+                float[] widths = ((IList)Field(info, "categories")).Cast<SharedClasses.PivotMenuSystem.PivotCategory>().Select(c => c.Width).ToArray();
+                Assert.Contains(0f, widths);
+                Assert.Equal(widths.Where(w => w != 0f).Sum(w => w + spacing) - spacing, (float)Field(info, "totalWidth"), 1);
+            });
+
+            Win(played, 900);
 
             string user = game.Run(() => Settings.OnlineUser.UserName);
             Assert.Contains(Board("leaderboard_tit_daily"), r => r.username == user && r.points == -900);
+            // Back on the info screen, the rivals board is fetched again and shows the new time.
+            object rivals = game.Run(() => ((IList)Field(info, "categories")).OfType<PivotMenuSystem.LeaderboardPivot>().Single(b => (bool)Field(b, "isRivals")));
+            game.WaitUntil(() => ((List<ScoreboardEntry>)Field(rivals, "sblist")).Any(r => r.username == user && r.points == -900));
             CloseAll();
         }
 

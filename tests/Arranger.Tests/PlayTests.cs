@@ -281,6 +281,23 @@ namespace Arranger.Tests
                 Assert.DoesNotContain(quick, game.ScreenManager.GetScreens());
             });
             game.WaitUntil(OnlyMainMenu);
+
+            // A popup's fade darkens what is drawn beneath it: white, half faded, is grey.
+            game.Run(() =>
+            {
+                Microsoft.Xna.Framework.Graphics.GraphicsDevice device = game.GraphicsDevice;
+                using (Microsoft.Xna.Framework.Graphics.RenderTarget2D target = new Microsoft.Xna.Framework.Graphics.RenderTarget2D(device, 8, 8))
+                {
+                    device.SetRenderTarget(target);
+                    FloodedRenderEngine.Drawing.DrawingManager.DrawFilledRectangle(2, new Rectangle(0, 0, 8, 8), Color.White);
+                    game.ScreenManager.FadeBackBufferToBlack(0.5f, 1);
+                    FloodedRenderEngine.FloodedCore.Render();
+                    device.SetRenderTarget(null);
+                    Color[] pixels = new Color[64];
+                    target.GetData(pixels);
+                    Assert.InRange(pixels[27].R, 120, 136);
+                }
+            });
         }
 
         #endregion
@@ -400,10 +417,13 @@ namespace Arranger.Tests
             Tap(Centre(Button("preview_btnRec")));
             Assert.False(Preview());
 
-            // Reset asks first; Cancel keeps the board.
+            // Reset asks first; Cancel keeps the board, and the asker hears of it.
             Tap(Centre(Button("reset_btnRec")));
             Frames(10);
             Assert.Equal(11, game.Run(() => panel.TileList.Count));
+            MessageBoxResult? answer = null;
+            game.Run(() => MessageBox.Show("?", "", (s, e) => answer = e.Result, MessageBoxButton.OKCancel));
+            game.WaitUntil(() => answer == MessageBoxResult.Cancel);
 
             Tap(Centre(Button("up_btnRec")));
             game.WaitUntil(() => !game.ScreenManager.GetScreens().Contains(pause));

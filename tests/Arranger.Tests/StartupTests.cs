@@ -28,5 +28,20 @@ namespace Arranger.Tests
                     MenuTests.Categories(menu).Select(c => c.GetType()));
             });
         }
+
+        [Fact]
+        public void TheStringsFollowACultureSetAfterTheFirstLookUp()
+        {
+            SharedClasses.StringsBase.Get("btn_friends");
+            SharedClasses.StringsBase.Culture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                Assert.Equal("fr-FR", SharedClasses.StringsBase.GetCurrentCulture().Name);
+            }
+            finally
+            {
+                SharedClasses.StringsBase.Culture = null;
+            }
+        }
     }
 }

@@ -415,7 +415,7 @@ namespace Arranger
                 {
                     Color color = Color.White * drawLoadingAlpha;
 
-                    // A new SpriteBatch is created each frame while the loading image is shown.
+                    // A SpriteBatch is created and freed each frame while the loading image is shown.
                     var spriteBatch = new SpriteBatch(this.GraphicsDevice);
                     spriteBatch.Begin(SpriteSortMode.Deferred);
                     spriteBatch.Draw(GameSettings.Global.LoadingTexture, new Vector2(GameSettings.Global.screenResolution.X * 0.5f, GameSettings.Global.screenResolution.Y * 0.5f), null, color,
@@ -423,6 +423,7 @@ namespace Arranger
                                     GameSettings.Global.Scale, SpriteEffects.None, 0);
 
                     spriteBatch.End();
+                    spriteBatch.Dispose();
                 }
             }
         }

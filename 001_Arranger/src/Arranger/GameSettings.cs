@@ -303,7 +303,7 @@ namespace Arranger
                 {
                 }
             }
-            catch { }
+            catch { allSavesManaged = false; }
 
             return allSavesManaged;
         }

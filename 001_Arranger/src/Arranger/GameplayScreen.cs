@@ -449,15 +449,12 @@ namespace Arranger
         }
 
         /// <summary>
-        /// Frees the shape effect and every per-tile render target, then nulls them so a later load
-        /// starts clean.
+        /// Lets go of the shape effect, which the content manager owns and hands out again, frees
+        /// every per-tile render target, then nulls them so a later load starts clean.
         /// </summary>
         void UnloadTileShapeContent()
         {
             shapes_material = null;
-
-            if (shapedPiece_effect != null && !shapedPiece_effect.IsDisposed)
-                shapedPiece_effect.Dispose();
 
             shapedPiece_effect = null;
 
@@ -651,6 +648,14 @@ namespace Arranger
         #endregion
 
         #region Handle Input
+        // One blend state for every negative shape, made once.
+        static readonly BlendState negativeJigBlendState = new BlendState()
+        {
+            ColorSourceBlend = Blend.Zero,
+            ColorDestinationBlend = Blend.InverseSourceColor,
+            AlphaSourceBlend = Blend.Zero,
+            AlphaDestinationBlend = Blend.InverseSourceColor,
+        };
         /// <summary>
         /// Draws one edge shape of a piece into the current render target. jigIndex 0 means a flat
         /// edge. The sign picks tab or blank, and the absolute value names the shape tile. dirIndex
@@ -674,13 +679,7 @@ namespace Arranger
             // cutting the shape out of the blank piece. Positive shapes are alpha-blended on top.
             if (jigIndex < 0)
             {
-                spriteBatch.GraphicsDevice.BlendState = new BlendState()
-                {
-                    ColorSourceBlend = Blend.Zero,
-                    ColorDestinationBlend = Blend.InverseSourceColor,
-                    AlphaSourceBlend = Blend.Zero,
-                    AlphaDestinationBlend = Blend.InverseSourceColor,
-                };
+                spriteBatch.GraphicsDevice.BlendState = negativeJigBlendState;
             }
             else
             {
@@ -752,6 +751,11 @@ namespace Arranger
         {
             tile_shapedParts = new int[PictureTiles.Count, 4];
             tile_shapedPartsFlipped = new bool[PictureTiles.Count];
+            // The targets of an earlier build are freed before new ones are made.
+            if (tile_shape_renderTarget != null)
+                foreach (RenderTarget2D target in tile_shape_renderTarget)
+                    if (target != null && !target.IsDisposed)
+                        target.Dispose();
             tile_shape_renderTarget = new RenderTarget2D[PictureTiles.Count];
             blank_srcRec = GameSettings.Global.MenuMaterial.GetTileByName("blank").SourceRectangle;
             int shapeset = shapes_material.Tiles.Count;

@@ -976,7 +976,7 @@ namespace Arranger
         }
 
         /// <summary>
-        /// Effects and textures come from the content manager, so texture references are only
+        /// Effects and textures come from the content manager, so their references are only
         /// cleared here; the particle effect is stopped, not disposed.
         /// </summary>
         public void Dispose()
@@ -988,7 +988,6 @@ namespace Arranger
             }
             if (effectPost != null)
             {
-                this.effectPost.Dispose();
                 this.effectPost = null;
             }
             if (particleEffect != null)

@@ -224,6 +224,7 @@ namespace Arranger
         /// <param name="elapsedTime">Seconds elapsed since the last update.</param>
         public override void Update(float elapsedTime)
         {
+			totalGameTime += elapsedTime;
 			AudioManager.Update(elapsedTime);
 
             fps_elapsed_time += (float)elapsedTime;
@@ -463,7 +464,7 @@ namespace Arranger
             Vector2 stringSize = font.MeasureString(playerName);
             // This width feeds the hit test in ClickedOnProfile, so a longer name enlarges the
             // clickable area.
-            profileBtnWidth = (int)((profilePicSize.Width + 10) * GameSettings.Global.MenuScale + stringSize.X * scale);
+            profileBtnWidth = (int)(profilePicSize.Width + 10 * GameSettings.Global.MenuScale + stringSize.X * scale);
 
             Color playerNameColor = !profileTouchDown ? color : new Color(229, 221, 209);
 
@@ -569,8 +570,8 @@ namespace Arranger
 
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position, backSrc1, _color, 0, posMiddle, _scale, flipE, 0, _layer);
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, p2, backSrc2, _color, 0, positionPivot, new Vector2((_width - backSrc1.Width * 2) * _scale, _scale), flipE, 0, _layer);
-            // The right cap is always mirrored horizontally only, so _flipV does not flip it.
-            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, pos2, backSrc1, _color, 0, posMiddle, _scale, SpriteEffects.FlipHorizontally, 0, _layer);
+            // The right cap is the left one mirrored horizontally, and flipped with the rest.
+            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, pos2, backSrc1, _color, 0, posMiddle, _scale, SpriteEffects.FlipHorizontally | flipE, 0, _layer);
         }
 
         public void DisplayTrialMessage()

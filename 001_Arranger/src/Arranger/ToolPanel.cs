@@ -173,9 +173,9 @@ namespace Arranger
 
                         // If the finger is pulled beyond the fully open width, its movement is
                         // zeroed so it adds no further growth.
-                        if ((toolBarSide == ToolBarSide.Left && SharedClasses.InputStateBase.TouchStates[0].Movement.X > 0 && mousePosition.X > maxWidth + buttonTexture.Width * toolBarScale) ||
-                            (toolBarSide == ToolBarSide.Right && SharedClasses.InputStateBase.TouchStates[0].Movement.X < 0 && mousePosition.X < GameSettings.Global.screenResolution.X - (maxWidth + buttonTexture.Width * toolBarScale)) ||
-                            (toolBarSide == ToolBarSide.Bottom && SharedClasses.InputStateBase.TouchStates[0].Movement.Y < 0 && mousePosition.Y < GameSettings.Global.screenResolution.Y - (maxWidth + buttonTexture.Width * toolBarScale)))
+                        if ((toolBarSide == ToolBarSide.Left && SharedClasses.InputStateBase.TouchStates[0].Movement.X > 0 && mousePosition.X > maxWidth * toolBarScale + buttonTexture.Width * toolBarScale) ||
+                            (toolBarSide == ToolBarSide.Right && SharedClasses.InputStateBase.TouchStates[0].Movement.X < 0 && mousePosition.X < GameSettings.Global.screenResolution.X - (maxWidth * toolBarScale + buttonTexture.Width * toolBarScale)) ||
+                            (toolBarSide == ToolBarSide.Bottom && SharedClasses.InputStateBase.TouchStates[0].Movement.Y < 0 && mousePosition.Y < GameSettings.Global.screenResolution.Y - (maxWidth * toolBarScale + buttonTexture.Width * toolBarScale)))
                         {
                             SharedClasses.InputStateBase.TouchStates[0].Movement = Vector2.Zero;
                         }

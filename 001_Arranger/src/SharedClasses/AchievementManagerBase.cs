@@ -413,7 +413,8 @@ namespace SharedClasses
                     {
                         UserData user = GameSettings.Global.GetOnlineUser();
 
-                        globalServices.AchievementEarned(achievementInfo[achievement.AchievementType].OnlineId, user.UserName, user.UserID, GameSettings.Global.GameId);
+                        if (user != null)
+                            globalServices.AchievementEarned(achievementInfo[achievement.AchievementType].OnlineId, user.UserName, user.UserID, GameSettings.Global.GameId);
                     }
                 }
             }                                 

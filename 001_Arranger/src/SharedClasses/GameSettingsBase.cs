@@ -337,7 +337,7 @@ namespace SharedClasses
             base.Update(gameTime);
         }
 
-        void RunOnGameThread(Action action)
+        internal void RunOnGameThread(Action action)
         {
             lock (gameThreadActions)
             {

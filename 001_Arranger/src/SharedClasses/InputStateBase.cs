@@ -233,7 +233,7 @@ namespace SharedClasses
                         }
                         for (int i = 0; i < MaxTouchInputs; i++)
                         {
-                            if (TouchStates[i].TouchID == -1)
+                            if (TouchStates[i].TouchID == -1 && !tStates[i].HasValue)
                             {
                                 tStates[i] = previousLocation;
                                 break;

@@ -179,11 +179,10 @@ namespace SharedClasses
         {
             if (_characterSet == CharacterSet.emailorphone && !GameSettings.Global.IsValidEmail(_inputText))
             {
-                int testphoneres = 0;
-                // A phone number must parse as an int once "+", "-" and spaces are removed.
-                // Numbers longer than about ten digits overflow int and fail; for example "+46
-                // 70-123" becomes 4670123 and passes.
-                if (!int.TryParse(_inputText.Trim().Replace("+", "").Replace("-", "").Replace(" ", ""), out testphoneres))
+                long testphoneres = 0;
+                // A phone number must parse as a long once "+", "-" and spaces are removed; for
+                // example "+46 70-123" becomes 4670123 and passes.
+                if (!long.TryParse(_inputText.Trim().Replace("+", "").Replace("-", "").Replace(" ", ""), out testphoneres))
                 {
                     if (_displayError) GameSettings.Global.DisplayToast(StringsBase.Get("user_invalidemail"));
                     return false;

@@ -80,7 +80,8 @@ namespace SharedClasses
             else
                 color *= screen.TransitionAlpha;
 
-            float pulsate = 1f;
+            float sinCurve = (float)Math.Sin(totalTime * 6f) + 1;
+            float pulsate = 1f + sinCurve * 0.05f * selectionFade;
 
             ScreenManagerBase sm = screen.ScreenManager;
             SpriteBatch spriteBatch = sm.SpriteBatch;
@@ -92,8 +93,6 @@ namespace SharedClasses
                 Vector2 origin = font.MeasureString(text) * 0.5f;
                 FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(font, text, position, color, 0, origin, _scale, SpriteEffects.None, 0, 1);
             }
-            float sinCurve = (float)Math.Sin(totalTime * 6f) + 1;
-            pulsate = 1f + sinCurve * 0.05f * selectionFade;
         }
         public virtual Vector2 GetSize()
         {

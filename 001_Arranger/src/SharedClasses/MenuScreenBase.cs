@@ -110,7 +110,7 @@ namespace SharedClasses
             // The full shift is a tenth of the screen height: 108 pixels on a 1080-pixel-high
             // screen.
             float quarterScreen = GameSettings.Global.screenResolution.Y * 0.1f;
-            if ((ScreenState == ScreenState.Active || ScreenState == ScreenState.TransitionOff) && IsExiting)
+            if ((ScreenState == ScreenState.TransitionOn || ScreenState == ScreenState.TransitionOff) && IsExiting)
             {
                 position.Y += transitionOffset * quarterScreen;
             }
@@ -118,11 +118,11 @@ namespace SharedClasses
             {
                 position.Y -= transitionOffset * quarterScreen;
             }
-            else if (ScreenState == ScreenState.Active && IsNew)
+            else if (ScreenState == ScreenState.TransitionOn && IsNew)
             {
                 position.Y += transitionOffset * quarterScreen;
             }
-            else if (ScreenState == ScreenState.Active)
+            else if (ScreenState == ScreenState.TransitionOn)
             {
                 position.Y -= transitionOffset * quarterScreen;
             }

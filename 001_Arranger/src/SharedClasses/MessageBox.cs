@@ -119,9 +119,14 @@ namespace SharedClasses
                 int btnIndex = 0;
                 if (positiveButtonStr.Length > 0)
                 {
-                    // Cancel never calls the handler, so callers get no Cancel result when the
-                    // user presses it.
-                    alert.SetNegativeButton(positiveButtonStr, (sender, e) => { });
+                    alert.SetNegativeButton(positiveButtonStr, (sender, e) =>
+                    {
+                        if (handler != null)
+                            handler(sender, new MessageBoxEventArgs() { Result = MessageBoxResult.Cancel });
+
+                        alert = null;
+                        handler = null;
+                    });
                     btnIndex++;
                 }
 

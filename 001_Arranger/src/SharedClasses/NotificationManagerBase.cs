@@ -237,8 +237,7 @@ namespace SharedClasses
                 // constructor takes no alpha.
                 DrawingManager.DrawFilledRectangle((uint)MenuType.GameHUD, itemRectangle, itemPressed ? new Color(boxcolor.R/2,boxcolor.G/2,boxcolor.B/2) : boxcolor, true, DrawingBlendingType.Alpha);
 
-                // Text is always drawn black; fontColor is not used here.
-                DrawingManager.DrawOnHudLayer(font, notification.Text, new Vector2(itemRectangle.X + (itemRectangle.Width) * 0.5f, itemRectangle.Y + (itemRectangle.Height) * 0.5f), Color.Black * animTime, 0, new Vector2(fontsize.X * 0.5f, fontsize.Y*0.5f), scale, SpriteEffects.None, 0);
+                DrawingManager.DrawOnHudLayer(font, notification.Text, new Vector2(itemRectangle.X + (itemRectangle.Width) * 0.5f, itemRectangle.Y + (itemRectangle.Height) * 0.5f), fontColor * animTime, 0, new Vector2(fontsize.X * 0.5f, fontsize.Y*0.5f), scale, SpriteEffects.None, 0);
             }
         }
     }

@@ -355,11 +355,12 @@ namespace SharedClasses
                 backGround.Draw(elapsedTime);
 
             int screenIndex = 0;
+            // Found anew each draw, as an update may have removed screens since the last one;
+            // only the first topmost screen is kept.
+            topMostScreenIndex = -1;
             for (int i = 0; i < screens.Count; i++)
             {
                 GameScreenBase screen = screens[i];
-                // Only the first topmost screen is kept; the index is not cleared here, so it
-                // holds until the update finds it invalid.
                 if(topMostScreenIndex == -1 && screen.IsTopMost)
                 {
                     topMostScreenIndex = screenIndex;
@@ -447,8 +448,8 @@ namespace SharedClasses
 
             Viewport viewport = GraphicsDevice.Viewport;
             Point point = new Point(viewport.Width, viewport.Height);
-            // The colour is scaled by alpha and blended additively.
-            DrawingManager.DrawFilledRectangle(layer, Vector2.Zero, new Vector2(point.X, point.Y), color * alpha, true, DrawingBlendingType.Additive);
+            // The colour is scaled by alpha and alpha-blended over the screen.
+            DrawingManager.DrawFilledRectangle(layer, Vector2.Zero, new Vector2(point.X, point.Y), color * alpha, true, DrawingBlendingType.AlphaBlend);
         }
         #endregion
 

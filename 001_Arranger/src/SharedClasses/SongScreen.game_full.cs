@@ -168,7 +168,7 @@ namespace SharedClasses
                             }
                         }
                     }
-                    else if ((this.retryMode_alpha == 1f) && (index > -1))
+                    else if ((this.retryMode_alpha == 1f) && ((index = this.buttons_retry.HandleInput(input)) > -1))
                     {
                         switch (index)
                         {

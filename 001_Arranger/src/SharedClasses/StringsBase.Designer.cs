@@ -44,6 +44,7 @@ namespace SharedClasses
 			}
 			set {
 				resourceCulture = value;
+				currentCulture = null;
 			}
 		}
 

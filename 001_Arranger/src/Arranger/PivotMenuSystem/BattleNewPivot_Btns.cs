@@ -243,7 +243,7 @@ namespace Arranger.PivotMenuSystem
             // message.
             if (sender.Length > 2)
             {
-                lastSearchUserName = username;
+                lastSearchUserName = sender;
                 // The busy state is checked again here because the dialog may have stayed open
                 // while another call began.
                 if (GameSettings.Global.CurrentWebServiceUserAction == GameSettingsBase.WebServiceUserAction.none)

@@ -31,10 +31,11 @@ namespace Arranger.PivotMenuSystem
 		private BattlesPivotItem.TurnListType turnListType;
 
 		/// <summary>
-		/// Static so RefreshAsap can flag a refresh without an instance; the next Update of any
-		/// instance moves it into NeedRefresh and clears it, so only one instance sees it.
+		/// Static so RefreshAsap can flag a refresh without an instance; it counts the requests,
+		/// and the next Update of each instance moves a request it has not seen into NeedRefresh.
 		/// </summary>
-		private static bool setNeedRefresh = false;
+		private static int setNeedRefresh = 0;
+		private int seenNeedRefresh = 0;
 		public static int selectedListItemIndex = -1;
 		/// <summary>
 		/// Length serves as the "no list selected" value, paired with an index of -1.
@@ -66,7 +67,7 @@ namespace Arranger.PivotMenuSystem
 			turnListType = _turnListType;
 			NeedRefresh = true;
 			firstLoad = true;
-			setNeedRefresh = false;
+			seenNeedRefresh = setNeedRefresh;
 
 			selectedListItemIndex = -1;
 			selectedListType = BattlesPivotItem.TurnListType.Length;
@@ -115,7 +116,7 @@ namespace Arranger.PivotMenuSystem
 
 		public static void RefreshAsap()
 		{
-			setNeedRefresh = true;
+			setNeedRefresh++;
 		}
 
 		/// <summary>
@@ -128,10 +129,10 @@ namespace Arranger.PivotMenuSystem
 
 			// A pending external request takes this frame; the length comparison waits until the
 			// next frame.
-			if (setNeedRefresh)
+			if (setNeedRefresh != seenNeedRefresh)
 			{
 				NeedRefresh = true;
-				setNeedRefresh = false;
+				seenNeedRefresh = setNeedRefresh;
 			}
 			else
 			{

@@ -102,9 +102,8 @@ namespace Arranger.PivotMenuSystem
             // user without asking the service.
             if (user.Length > 2)
             {
-                // The untrimmed text is kept, so the later e-mail check and invitation see what
-                // the user typed.
-                lastSearchUserName = username;
+                // The trimmed text is kept for the later e-mail check and invitation.
+                lastSearchUserName = user;
                 GameSettings.Global.GlobalServices_FindFriend(user, true);
                 // The handler is attached after the search starts and detaches itself when the
                 // search completes.

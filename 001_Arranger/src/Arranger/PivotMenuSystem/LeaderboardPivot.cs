@@ -112,10 +112,11 @@ namespace Arranger.PivotMenuSystem
                 this.alpha = 0;
             }
             // A null result means no online board came back, so only the primary board shows the
-            // local scores in their place.
+            // local scores in their place, unless it already shows online ones: a null result
+            // names no board, and may answer another pivot's request.
             if (e == null || e.leaderboardScores == null)
             {
-                if (primaryBoard && GameSettings.Global.LocalScores.ContainsKey(puzzleListItem.Name) && GameSettings.Global.LocalScores[puzzleListItem.Name] != null)
+                if (primaryBoard && (sblist.Count == 0 || name == SharedClasses.StringsBase.Get("leaderboard_tit_local")) && GameSettings.Global.LocalScores.ContainsKey(puzzleListItem.Name) && GameSettings.Global.LocalScores[puzzleListItem.Name] != null)
                 {
                     sblist.Clear();
                     List<ScoreboardEntry> _list = GameSettings.Global.LocalScores[puzzleListItem.Name];
@@ -211,10 +212,13 @@ namespace Arranger.PivotMenuSystem
         public override void Draw(SpriteBatch _spriteBatch, Vector2 _position, bool _selected)
         {
 
-            // Secondary boards that loaded with no scores collapse to zero width and draw nothing.
+            // Secondary boards that loaded with no scores collapse to zero width and draw nothing,
+            // but a screen on top still marks them to be fetched again, as below.
             if (this.contentLoaded && !NeedRefresh && !primaryBoard && sblist.Count == 0)
             {
                 this.Width = 0;
+                if (ArrangerGame.screenManager.NrOfScreens() > 2)
+                    NeedRefresh = true;
                 return;
             }
             float oldscale = GameSettings.Global.MenuScale;

@@ -127,8 +127,9 @@ namespace Arranger.PivotMenuSystem
             }
             
             base.LoadContent(_content);
-            // Run again so the layout and btnsScale match the new button count.
-            ResolutionChanged();
+            // Run again so the layout and btnsScale match the new button count, on the game
+            // thread, as Draw there swaps the global MenuScale too.
+            GameSettings.Global.RunOnGameThread(ResolutionChanged);
         }
 
 

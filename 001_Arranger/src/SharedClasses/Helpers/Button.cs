@@ -37,7 +37,7 @@ namespace SharedClasses.Helpers
     Rectangle backSourceRectangle;
 
     public Rectangle TouchArea => touchArea;
-    public string Title { set {title = value;} }
+    public string Title { set {title = value; if (title != null) titleOrigin = font.MeasureString(title) * 0.5f;} }
     public Vector2 Position {
       get {
         return position;
@@ -109,6 +109,8 @@ namespace SharedClasses.Helpers
       position = new Vector2(-5000);
       size = new Vector2(width, height);
       orgSize = size;
+      fillColor = Color.White;
+      touchFillColor = Color.White;
       titleColor = _textColor;
       touchTitleColor = _touchTextColor;
       font = _font;
@@ -131,6 +133,8 @@ namespace SharedClasses.Helpers
       position = new Vector2(-5000);
       size = new Vector2(width, height);
       orgSize = size;
+      fillColor = Color.White;
+      touchFillColor = Color.White;
       titleColor = _textColor;
       touchTitleColor = _touchTextColor;
       font = _font;

@@ -283,15 +283,19 @@ namespace SharedClasses.PivotMenuSystem
 						{
 							cat.HandleInput(input, position);
 						}
-						if ((int)scrollDirection == 0)
+						// Zero-width categories take no space and add no spacing, as in Draw.
+						if (cat.Width != 0f)
 						{
-							position.X += cat.Width + (float)spacing;
+							if ((int)scrollDirection == 0)
+							{
+								position.X += cat.Width + (float)spacing;
+							}
+							else
+							{
+								position.Y += cat.Width + (float)spacing;
+							}
+							totalWidth += cat.Width + (float)spacing;
 						}
-						else
-						{
-							position.Y += cat.Width + (float)spacing;
-						}
-						totalWidth += cat.Width + (float)spacing;
 					}
 
 					// No trailing gap after the last category.
