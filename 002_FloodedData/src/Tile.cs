@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Content;
-using ContentReader = Microsoft.Xna.Framework.Content.ContentReader;
 using System.Reflection;
 
 namespace FloodedData

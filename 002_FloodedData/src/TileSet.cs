@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
-using ContentReader = Microsoft.Xna.Framework.Content.ContentReader;
 using System.Reflection;
 
 
