@@ -99,10 +99,10 @@ namespace Arranger
 
             SpriteFont font = sManager.Font;            
             
-            FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, position, new Rectangle?(backSourceRectangle), buttonTint, 0, new Vector2((float)backSourceRectangle.Width * 0.5f, (float)backSourceRectangle.Height * 0.5f), GameSettings.Global.MenuScale, SpriteEffects.None, 0, 1);
+            FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, position, backSourceRectangle, buttonTint, 0, new Vector2((float)backSourceRectangle.Width * 0.5f, (float)backSourceRectangle.Height * 0.5f), GameSettings.Global.MenuScale, SpriteEffects.None, 0, 1);
             // The per-entry icon is drawn over the shared back sprite; with Rectangle.Empty the
             // source rectangle has zero size.
-            FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, position, new Rectangle?(uniqueButtonSourceRectangle), buttonTint, 0, new Vector2((float)uniqueButtonSourceRectangle.Width * 0.5f, (float)uniqueButtonSourceRectangle.Height * 0.5f), GameSettings.Global.MenuScale, SpriteEffects.None, 0, 1);
+            FloodedRenderEngine.Drawing.DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, position, uniqueButtonSourceRectangle, buttonTint, 0, new Vector2((float)uniqueButtonSourceRectangle.Width * 0.5f, (float)uniqueButtonSourceRectangle.Height * 0.5f), GameSettings.Global.MenuScale, SpriteEffects.None, 0, 1);
             if (text != null)
             {
                 Vector2 measured = SharedClasses.PivotMenuSystem.PivotCategory.font.MeasureString(text);

@@ -61,7 +61,7 @@ namespace Arranger
         public Rectangle SourceRectangle
         {
             get { return drawRequest.sourceRectangle.Value; }
-            set { drawRequest.sourceRectangle = new Rectangle?(value); }
+            set { drawRequest.sourceRectangle = value; }
         }
 
         public PuzzleTile(int _index, Point _tilePosition)
@@ -98,9 +98,9 @@ namespace Arranger
             // Shaped pieces sample a border of JigSize.Y around the cell so the knobs reach into
             // neighbouring cells.
             if (GameSettings.Global.UseShapedPieces && GameplayScreen.CurrentPuzzle != null && GameplayScreen.CurrentPuzzle.SavedPuzzle != null && GameplayScreen.CurrentPuzzle.SavedPuzzle.ShapeTileSet > 0)
-                drawRequest.sourceRectangle = new Rectangle?(new Rectangle(sourceX * GameSettings.TileSize.X - GameplayScreen.JigSize.Y, sourceY * GameSettings.TileSize.Y - GameplayScreen.JigSize.Y, GameSettings.TileSize.X + GameplayScreen.JigSize.Y * 2, GameSettings.TileSize.Y + GameplayScreen.JigSize.Y * 2));
+                drawRequest.sourceRectangle = new Rectangle(sourceX * GameSettings.TileSize.X - GameplayScreen.JigSize.Y, sourceY * GameSettings.TileSize.Y - GameplayScreen.JigSize.Y, GameSettings.TileSize.X + GameplayScreen.JigSize.Y * 2, GameSettings.TileSize.Y + GameplayScreen.JigSize.Y * 2);
             else
-                drawRequest.sourceRectangle = new Rectangle?(new Rectangle(sourceX * GameSettings.TileSize.X, sourceY * GameSettings.TileSize.Y, GameSettings.TileSize.X, GameSettings.TileSize.Y));
+                drawRequest.sourceRectangle = new Rectangle(sourceX * GameSettings.TileSize.X, sourceY * GameSettings.TileSize.Y, GameSettings.TileSize.X, GameSettings.TileSize.Y);
 
             drawRequest.pivot = new Vector2(drawRequest.sourceRectangle.Value.Width * 0.5f, drawRequest.sourceRectangle.Value.Height * 0.5f);
             drawRequest.isPivotRelative = false;
@@ -246,7 +246,7 @@ namespace Arranger
                     {
                         Rectangle savedSourceRectangle = drawRequest.sourceRectangle.Value;
                         drawRequest.texture = GameplayScreen.tile_shape_renderTarget[Index];
-                        drawRequest.sourceRectangle = new Rectangle?(new Rectangle(0, 0, drawRequest.texture.Width, drawRequest.texture.Height));
+                        drawRequest.sourceRectangle = new Rectangle(0, 0, drawRequest.texture.Width, drawRequest.texture.Height);
                         // Lifting makes the shadow lighter and offsets it further: at full lift
                         // the alpha factor is 0.3 and the offset 7 pixels.
                         drawRequest.tint = Color.Black * _alpha * (0.5f - 0.2f * liftAnimTime);
@@ -261,7 +261,7 @@ namespace Arranger
                         // Restores the picture texture and rectangle so the main pass below draws
                         // the tile, not the shape mask.
                         drawRequest.texture = GameplayScreen.puzzleTexture;
-                        drawRequest.sourceRectangle = new Rectangle?(savedSourceRectangle);
+                        drawRequest.sourceRectangle = savedSourceRectangle;
                     }
                 }
 

@@ -50,7 +50,7 @@ namespace SharedClasses
             base.TransitionOffTime = 0.5f;
             this.retryMode_alpha = 0f;
             this.loginMode_alpha = 0f;
-            this.selectedInputField = 0;
+            this.selectedInputField = (int)inputFields.username;
             base.IsPopup = true;
         }
 
@@ -59,31 +59,31 @@ namespace SharedClasses
             this.buttons = new ButtonsHelper();
             // Button order fixes the switch indexes in HandleInput: 0 sign in, 1 create account, 2
             // forgot password, 3 back (only added when the screen draws no back-arrow of its own).
-            this.buttons.Add(new Button(this.signInString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+            this.buttons.Add(new Button(this.signInString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
             this.buttons[0].FontScale = this.fontScale;
-            this.buttons.Add(new Button(this.createAccountString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+            this.buttons.Add(new Button(this.createAccountString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
             this.buttons[1].FontScale = this.fontScale;
-            this.buttons.Add(new Button(this.forgotPasswordString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+            this.buttons.Add(new Button(this.forgotPasswordString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
             this.buttons[2].FontScale = this.fontScale;
             // Retry set indexes: 0 retry, 1 change user, 2 back (again only without the
             // back-arrow). Index 2 must exist exactly when buttons[3] does, because
             // SetBtnRectangles positions both together.
             this.buttons_retry = new ButtonsHelper();
-            this.buttons_retry.Add(new Button(this.retryString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+            this.buttons_retry.Add(new Button(this.retryString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
             this.buttons_retry[0].FontScale = this.fontScale;
-            this.buttons_retry.Add(new Button(this.changeuserString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+            this.buttons_retry.Add(new Button(this.changeuserString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
             this.buttons_retry[1].FontScale = this.fontScale;
             if (!base.DisplayBackBtn)
             {
-                this.buttons.Add(new Button(this.backString, InputState.InputActionName_digital.menu_cancel, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+                this.buttons.Add(new Button(this.backString, InputState.InputActionName_digital.menu_cancel, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
                 this.buttons[3].FontScale = this.fontScale;
-                this.buttons_retry.Add(new Button(this.backString, InputState.InputActionName_digital.length, 0x195, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
+                this.buttons_retry.Add(new Button(this.backString, InputState.InputActionName_digital.length, 405, 40, this.btnBorder_width, this.btnBorderColor, this.btnColor, this.btnTouchColor, this.btnFont_color, this.btnFontTouch_color, this.font));
                 this.buttons_retry[2].FontScale = this.fontScale;
             }
             MinetixGamesServiceReference.UserData onlineUser = GameSettings.Global.GetOnlineUser();
-            // Fetches the user only when no user fetch (the enum's default value) is running and no
+            // Fetches the user only when no user fetch is running and no
             // online user is cached, so opening the screen does not fire a second request.
-            if ((GameSettings.Global.CurrentWebServiceUserAction != default(GameSettingsBase.WebServiceUserAction)) && (onlineUser == null))
+            if ((GameSettings.Global.CurrentWebServiceUserAction != GameSettingsBase.WebServiceUserAction.getuser) && (onlineUser == null))
             {
                 GameSettings.Global.GlobalServices_GetUser();
             }
@@ -113,7 +113,7 @@ namespace SharedClasses
                         {
                             switch (index)
                             {
-                                case 0:
+                                case (int)ButtonIndexes_login.signin:
                                     // Sign-in needs at least username_MinNrOfCharacters characters
                                     // of username and any non-empty password. The username is
                                     // checked first, so when both are wrong only the username
@@ -137,15 +137,15 @@ namespace SharedClasses
                                     }
                                     break;
 
-                                case 1:
+                                case (int)ButtonIndexes_login.createuser:
                                     this.OpenCreateUserScreen();
                                     break;
 
-                                case 2:
+                                case (int)ButtonIndexes_login.forgotpassword:
                                     this.OpenForgotPassowordScreen();
                                     break;
 
-                                case 3:
+                                case (int)ButtonIndexes_login.back:
                                     base.ExitScreen();
                                     break;
                             }
@@ -155,7 +155,7 @@ namespace SharedClasses
                             Vector2 clickPosition = input.ClickPosition;
                             if (InputHelper.ClickedOnObject(clickPosition, this.input_Rec[0]))
                             {
-                                this.selectedInputField = 0;
+                                this.selectedInputField = (int)inputFields.username;
                                 // selectedInputField is set before Show because InputPopupClosed
                                 // writes the result into whichever field is selected when the
                                 // popup closes.
@@ -163,7 +163,7 @@ namespace SharedClasses
                             }
                             else if (InputHelper.ClickedOnObject(clickPosition, this.input_Rec[1]))
                             {
-                                this.selectedInputField = 1;
+                                this.selectedInputField = (int)inputFields.password;
                                 Input_MessageBox.Show(this.passWordString, "", this.inputValues[this.selectedInputField], true, this.okString, this.cancelString, new Input_MessageBoxEventHandler(this.InputPopupClosed));
                             }
                         }
@@ -172,11 +172,11 @@ namespace SharedClasses
                     {
                         switch (index)
                         {
-                            case 0:
+                            case (int)ButtonIndexes_retry.retry:
                                 GameSettings.Global.GlobalServices_GetUser();
                                 break;
 
-                            case 1:
+                            case (int)ButtonIndexes_retry.changeuser:
                                 GameSettings.Global.GlobalServices_SignOut();
                                 // Dropping alpha just below 1 immediately blocks further retry
                                 // clicks, so sign-out cannot be triggered twice while the panel
@@ -184,7 +184,7 @@ namespace SharedClasses
                                 this.retryMode_alpha -= 0.01f;
                                 break;
 
-                            case 2:
+                            case (int)ButtonIndexes_retry.back:
                                 base.ExitScreen();
                                 break;
                         }
@@ -217,25 +217,25 @@ namespace SharedClasses
             this.buttons_retry[0].Position = this.buttons[0].Position;
             this.buttons_retry[0].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
             this.buttons_retry[0].Scale = menuScale;
-            float num2 = 50f * menuScale;
+            float bottomOffset = 50f * menuScale;
             if (!base.DisplayBackBtn)
             {
-                this.buttons[3].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - num2);
+                this.buttons[3].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - bottomOffset);
                 this.buttons[3].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
                 this.buttons[3].Scale = menuScale;
                 this.buttons_retry[2].Position = this.buttons[3].Position;
                 this.buttons_retry[2].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
                 this.buttons_retry[2].Scale = menuScale;
-                num2 += 70f * menuScale;
+                bottomOffset += 70f * menuScale;
             }
-            this.buttons[1].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - num2);
+            this.buttons[1].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - bottomOffset);
             this.buttons[1].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
             this.buttons[1].Scale = menuScale;
             this.buttons_retry[1].Position = this.buttons[1].Position;
             this.buttons_retry[1].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
             this.buttons_retry[1].Scale = menuScale;
-            num2 += 60f * menuScale;
-            this.buttons[2].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - num2);
+            bottomOffset += 60f * menuScale;
+            this.buttons[2].Position = new Vector2(this.box_rectangle.X + (this.box_rectangle.Width * 0.05f), this.box_rectangle.Bottom - bottomOffset);
             this.buttons[2].Size = new Vector2((this.box_rectangle.Width * 0.9f) / menuScale, 40f);
             this.buttons[2].Scale = menuScale;
         }
@@ -246,21 +246,21 @@ namespace SharedClasses
             MinetixGamesServiceReference.UserData onlineUser = GameSettings.Global.GetOnlineUser();
             // While the user is fetched (the default value) both panels fade out at one unit per
             // second, so neither set takes input then.
-            if (GameSettings.Global.CurrentWebServiceUserAction == default(GameSettingsBase.WebServiceUserAction))
+            if (GameSettings.Global.CurrentWebServiceUserAction == GameSettingsBase.WebServiceUserAction.getuser)
             {
-                this.loginMode_alpha = Math.Max((float) 0f, (float) (this.loginMode_alpha - elapsedTime));
-                this.retryMode_alpha = Math.Max((float) 0f, (float) (this.retryMode_alpha - elapsedTime));
+                this.loginMode_alpha = Math.Max(0f, this.loginMode_alpha - elapsedTime);
+                this.retryMode_alpha = Math.Max(0f, this.retryMode_alpha - elapsedTime);
             }
             else
             {
                 // Otherwise the retry panel fades out and the login panel fades in over one second.
                 if (this.retryMode_alpha > 0f)
                 {
-                    this.retryMode_alpha = Math.Max((float) 0f, (float) (this.retryMode_alpha - elapsedTime));
+                    this.retryMode_alpha = Math.Max(0f, this.retryMode_alpha - elapsedTime);
                 }
                 if (this.loginMode_alpha < 1f)
                 {
-                    this.loginMode_alpha = Math.Min((float) 1f, (float) (this.loginMode_alpha + elapsedTime));
+                    this.loginMode_alpha = Math.Min(1f, this.loginMode_alpha + elapsedTime);
                 }
             }
             // A real (not auto-created) online user means sign-in succeeded, so the screen closes
@@ -275,12 +275,12 @@ namespace SharedClasses
         {
             // Validation uses selectedInputField rather than fieldIndex; both hold the same value
             // when called from InputPopupClosed.
-            if ((this.selectedInputField == 0) && GameSettingsBase.ContainsIlligalEmailCharacter(value))
+            if ((this.selectedInputField == (int)inputFields.username) && GameSettingsBase.ContainsIlligalEmailCharacter(value))
             {
                 GameSettings.Global.DisplayMessage(string.Format(this.incorrectString, this.userNameString));
                 return true;
             }
-            if ((this.selectedInputField == 1) && GameSettingsBase.ContainsIlligalPasswordCharacter(value))
+            if ((this.selectedInputField == (int)inputFields.password) && GameSettingsBase.ContainsIlligalPasswordCharacter(value))
             {
                 // The leading comma joins the special characters onto the "0-9" list inside the
                 // format string.
@@ -294,7 +294,7 @@ namespace SharedClasses
         {
             base.Draw(elapsedTime);
             float menuScale = GameSettings.Global.MenuScale;
-            Color color = (Color) (this.inputTitle_color * base.TransitionAlpha);
+            Color titleColor = this.inputTitle_color * base.TransitionAlpha;
             // While a service call runs, only the spinner is drawn, centred on screen and fading
             // with the transition.
             if (GameSettings.Global.CurrentWebServiceUserAction != GameSettingsBase.WebServiceUserAction.none)
@@ -303,26 +303,26 @@ namespace SharedClasses
             }
             else
             {
-                Color color2 = (Color) (this.inputBack_color * base.TransitionAlpha);
-                Color color3 = (Color) (this.inputBorder_color * base.TransitionAlpha);
-                Color color4 = (Color) (this.inputFont_color * base.TransitionAlpha);
+                Color boxColor = this.inputBack_color * base.TransitionAlpha;
+                Color borderColor = this.inputBorder_color * base.TransitionAlpha;
+                Color fontColor = this.inputFont_color * base.TransitionAlpha;
                 if (this.retryMode_alpha > 0f)
                 {
-                    base.screenManager.SpriteBatch.DrawString(this.font, this.signinfailedString, new Vector2((float) this.input_Rec[0].X, this.input_Rec[0].Y - (75f * menuScale)), (Color) (color * this.retryMode_alpha), 0f, Vector2.Zero, ((GameSettings.Global.MenuScale * this.fontScale) * 1.2f), SpriteEffects.None, 0f);
+                    base.screenManager.SpriteBatch.DrawString(this.font, this.signinfailedString, new Vector2(this.input_Rec[0].X, this.input_Rec[0].Y - (75f * menuScale)), titleColor * this.retryMode_alpha, 0f, Vector2.Zero, ((GameSettings.Global.MenuScale * this.fontScale) * 1.2f), SpriteEffects.None, 0f);
                 }
-                DrawingManager.DrawOnHudLayer(this.font, this.userNameString + ": ", new Vector2((float) this.input_Rec[0].X, this.input_Rec[0].Y - (35f * menuScale)), color, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
-                DrawingManager.DrawFilledRectangle(1, new Rectangle(this.input_Rec[0].X - this.inputBorder_width, this.input_Rec[0].Y - this.inputBorder_width, this.input_Rec[0].Width + (this.inputBorder_width * 2), this.input_Rec[0].Height + (this.inputBorder_width * 2)), color3, true, base.screenManager.SpriteBatch);
+                DrawingManager.DrawOnHudLayer(this.font, this.userNameString + ": ", new Vector2(this.input_Rec[0].X, this.input_Rec[0].Y - (35f * menuScale)), titleColor, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
+                DrawingManager.DrawFilledRectangle(1, new Rectangle(this.input_Rec[0].X - this.inputBorder_width, this.input_Rec[0].Y - this.inputBorder_width, this.input_Rec[0].Width + (this.inputBorder_width * 2), this.input_Rec[0].Height + (this.inputBorder_width * 2)), borderColor, true, base.screenManager.SpriteBatch);
                 // As the retry panel fades, the field colours blend from grey toward the selection
                 // colour in step with retryMode_alpha.
-                DrawingManager.DrawFilledRectangle(1, this.input_Rec[0], (this.retryMode_alpha > 0f) ? Color.Lerp(this.inputBackSelect_color, (Color) (Color.LightGray * base.TransitionAlpha), this.retryMode_alpha) : color2, true, base.screenManager.SpriteBatch);
-                DrawingManager.DrawOnHudLayer(this.font, this.inputValues[0], new Vector2((float) this.input_Rec[0].X, (float) this.input_Rec[0].Y), (this.retryMode_alpha > 0f) ? Color.Lerp(color4, (Color) (Color.DarkGray * base.TransitionAlpha), this.retryMode_alpha) : color4, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
-                DrawingManager.DrawOnHudLayer(this.font, this.passWordString + ": ", new Vector2((float) this.input_Rec[1].X, this.input_Rec[1].Y - (35f * menuScale)), color, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
-                DrawingManager.DrawFilledRectangle(1, new Rectangle(this.input_Rec[1].X - this.inputBorder_width, this.input_Rec[1].Y - this.inputBorder_width, this.input_Rec[1].Width + (this.inputBorder_width * 2), this.input_Rec[1].Height + (this.inputBorder_width * 2)), color3, true, base.screenManager.SpriteBatch);
-                DrawingManager.DrawFilledRectangle(1, this.input_Rec[1], (this.retryMode_alpha > 0f) ? Color.Lerp(this.inputBackSelect_color, (Color) (Color.LightGray * base.TransitionAlpha), this.retryMode_alpha) : ((Color) (Color.White * base.TransitionAlpha)), true, base.screenManager.SpriteBatch);
+                DrawingManager.DrawFilledRectangle(1, this.input_Rec[0], (this.retryMode_alpha > 0f) ? Color.Lerp(this.inputBackSelect_color, Color.LightGray * base.TransitionAlpha, this.retryMode_alpha) : boxColor, true, base.screenManager.SpriteBatch);
+                DrawingManager.DrawOnHudLayer(this.font, this.inputValues[0], new Vector2(this.input_Rec[0].X, this.input_Rec[0].Y), (this.retryMode_alpha > 0f) ? Color.Lerp(fontColor, Color.DarkGray * base.TransitionAlpha, this.retryMode_alpha) : fontColor, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
+                DrawingManager.DrawOnHudLayer(this.font, this.passWordString + ": ", new Vector2(this.input_Rec[1].X, this.input_Rec[1].Y - (35f * menuScale)), titleColor, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
+                DrawingManager.DrawFilledRectangle(1, new Rectangle(this.input_Rec[1].X - this.inputBorder_width, this.input_Rec[1].Y - this.inputBorder_width, this.input_Rec[1].Width + (this.inputBorder_width * 2), this.input_Rec[1].Height + (this.inputBorder_width * 2)), borderColor, true, base.screenManager.SpriteBatch);
+                DrawingManager.DrawFilledRectangle(1, this.input_Rec[1], (this.retryMode_alpha > 0f) ? Color.Lerp(this.inputBackSelect_color, Color.LightGray * base.TransitionAlpha, this.retryMode_alpha) : (Color.White * base.TransitionAlpha), true, base.screenManager.SpriteBatch);
                 // The password text is never drawn; "***" shows only that a value exists, and
                 // always appears while retry mode is visible.
                 string str = (this.retryMode_alpha > 0f) ? "***" : ((this.inputValues[1].Length <= 0) ? "" : "***");
-                DrawingManager.DrawOnHudLayer(this.font, str, new Vector2((float) this.input_Rec[1].X, (float) this.input_Rec[1].Y), (this.retryMode_alpha > 0f) ? Color.Lerp(color4, (Color) (Color.DarkGray * base.TransitionAlpha), this.retryMode_alpha) : color4, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
+                DrawingManager.DrawOnHudLayer(this.font, str, new Vector2(this.input_Rec[1].X, this.input_Rec[1].Y), (this.retryMode_alpha > 0f) ? Color.Lerp(fontColor, Color.DarkGray * base.TransitionAlpha, this.retryMode_alpha) : fontColor, 0f, Vector2.Zero, GameSettings.Global.MenuScale * this.fontScale, SpriteEffects.None, 0f, 1);
                 if (this.loginMode_alpha > 0f)
                 {
                     this.buttons.Draw(base.TransitionAlpha * this.loginMode_alpha, base.screenManager.SpriteBatch);

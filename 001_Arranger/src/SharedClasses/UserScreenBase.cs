@@ -117,16 +117,16 @@ namespace SharedClasses
             }
             float width = 450f * menuScale;
             float height = 450f * menuScale;
-            int num3 = 1;
-            float num4 = 5f * menuScale;
+            int borderWidth = 1;
+            float shadowOffset = 5f * menuScale;
             // Box is 450x450 scaled units centred on screen, e.g. 1280x720 at scale 1 gives
             // (415,135,450,450). The border sits 1 px outside it and the shadow is offset 5 scaled
             // px.
             this.box_rectangle = new Rectangle((int) ((GameSettings.Global.screenResolution.X - width) * 0.5f), (int) ((GameSettings.Global.screenResolution.Y - height) * 0.5f), (int) width, (int) height);
             if (this.displayBox)
             {
-                this.boxBorder_rectangle = new Rectangle(this.box_rectangle.X - num3, this.box_rectangle.Y - num3, this.box_rectangle.Width + (num3 * 2), this.box_rectangle.Height + (num3 * 2));
-                this.boxShadow_rectangle = new Rectangle((int) (this.boxBorder_rectangle.X + num4), (int) (this.boxBorder_rectangle.Y + num4), this.boxBorder_rectangle.Width, this.boxBorder_rectangle.Height);
+                this.boxBorder_rectangle = new Rectangle(this.box_rectangle.X - borderWidth, this.box_rectangle.Y - borderWidth, this.box_rectangle.Width + (borderWidth * 2), this.box_rectangle.Height + (borderWidth * 2));
+                this.boxShadow_rectangle = new Rectangle((int) (this.boxBorder_rectangle.X + shadowOffset), (int) (this.boxBorder_rectangle.Y + shadowOffset), this.boxBorder_rectangle.Width, this.boxBorder_rectangle.Height);
             }
         }
 
@@ -189,7 +189,7 @@ namespace SharedClasses
             }
             if (this.DisplayBackBtn)
             {
-                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, this.backBtn_Rectangle, new Rectangle?(backBtnSourceRectangle), this.backBtnPressed ? (Color.Black * base.TransitionAlpha) : (Color.White * base.TransitionAlpha), 1);
+                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, this.backBtn_Rectangle, backBtnSourceRectangle, this.backBtnPressed ? (Color.Black * base.TransitionAlpha) : (Color.White * base.TransitionAlpha), 1);
             }
         }
     }
