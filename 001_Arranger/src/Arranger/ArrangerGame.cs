@@ -58,8 +58,8 @@ namespace Arranger
             // e.g. 1280 px at density 2 gives 640.
             if (!GameSettings.Global.IsPhone)
             {
-                var diag = Math.Max(GameSettings.Global.screenResolution.X, GameSettings.Global.screenResolution.Y);
-                if (diag / GameSettings.Global.DPIScale < 900)
+                var longerSide = Math.Max(GameSettings.Global.screenResolution.X, GameSettings.Global.screenResolution.Y);
+                if (longerSide / GameSettings.Global.DPIScale < 900)
                 {
                     GameSettings.Global.TinyTablet = true;
 

@@ -798,13 +798,13 @@ namespace Arranger
             }
             else
             {
-                int intCount = value.Length;
-                int intCount2 = value[0].Length;
+                int rows = value.Length;
+                int columns = value[0].Length;
 
-                writer.Write(intCount);
-                writer.Write(intCount2);
-                for (int i = 0; i < intCount; i++)
-                    for (int j = 0; j < intCount2; j++)
+                writer.Write(rows);
+                writer.Write(columns);
+                for (int i = 0; i < rows; i++)
+                    for (int j = 0; j < columns; j++)
                         writer.Write(Math.Max(0, value[i][j] + 1));
             }
         }

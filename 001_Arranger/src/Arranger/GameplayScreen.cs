@@ -324,13 +324,13 @@ namespace Arranger
 
             // fix cam
             float PuzzleTexturePadding = (float)cardEdge_LineTexture.Height * 0.5f;
-            float playFieldPosX = puzzleTexture.Width;
-            float playFieldPosY = puzzleTexture.Height;
+            float playFieldWidth = puzzleTexture.Width;
+            float playFieldHeight = puzzleTexture.Height;
             // PuzzleOption 1 swaps width and height, so the play field is laid out rotated.
             if (CurrentPuzzle.PuzzleOption == 1)
             {
-                playFieldPosX = puzzleTexture.Height;
-                playFieldPosY = puzzleTexture.Width;
+                playFieldWidth = puzzleTexture.Height;
+                playFieldHeight = puzzleTexture.Width;
             }
 
             float screenUpInPadding = 0f;
@@ -352,15 +352,15 @@ namespace Arranger
             // Example: 1280x720 screen, toolbar 105 on the right, picture 1000x600 with padding
             // 10: X gives 1175/1010 ≈ 1.16, Y gives 720/610 ≈ 1.18, so the zoom is 1.16 if
             // DPIScale is at least that.
-            float wantedZoomX = (float)(GameSettings.Global.screenResolution.X - (screenLeftInPadding + screenRightInPadding)) / (playFieldPosX + PuzzleTexturePadding);
-            float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y - (screenUpInPadding + screenDownInPadding)) / (playFieldPosY + PuzzleTexturePadding);
+            float wantedZoomX = (float)(GameSettings.Global.screenResolution.X - (screenLeftInPadding + screenRightInPadding)) / (playFieldWidth + PuzzleTexturePadding);
+            float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y - (screenUpInPadding + screenDownInPadding)) / (playFieldHeight + PuzzleTexturePadding);
             float wantedZoom = Math.Min(1f * GameSettings.Global.DPIScale, Math.Min(wantedZoomX, wantedZoomY));
             Camera.Zoom = new Vector2(wantedZoom);
             // The camera centre is the middle of the picture, moved back half a tile because tiles
             // are drawn centred on their grid point. It is then pushed by half the padding
             // difference, converted to world units by dividing by the zoom.
-            Camera.Position = new Vector2(playFieldPosX * 0.5f - GameSettings.TileSize.X * 0.5f + (screenRightInPadding - screenLeftInPadding) * 0.5f / wantedZoom,
-                playFieldPosY * 0.5f - GameSettings.TileSize.Y * 0.5f + (screenDownInPadding - screenUpInPadding) * 0.5f / wantedZoom);
+            Camera.Position = new Vector2(playFieldWidth * 0.5f - GameSettings.TileSize.X * 0.5f + (screenRightInPadding - screenLeftInPadding) * 0.5f / wantedZoom,
+                playFieldHeight * 0.5f - GameSettings.TileSize.Y * 0.5f + (screenDownInPadding - screenUpInPadding) * 0.5f / wantedZoom);
 
             // ResetToolbarAndTiles sets GridSize from puzzleTexture, so it has to run after the
             // texture or render target exists.
@@ -1214,14 +1214,14 @@ namespace Arranger
                         switch (gestureSample.GestureType)
                         {
                             case GestureType.Pinch:
-                                Vector2 oldPos1 = gestureSample.Delta;
-                                Vector2 oldPos2 = gestureSample.Delta2;
+                                Vector2 delta1 = gestureSample.Delta;
+                                Vector2 delta2 = gestureSample.Delta2;
                                 Vector2 newPos1 = gestureSample.Position;
                                 Vector2 newPos2 = gestureSample.Position2;
 
-                                float scaleFactor = PinchZoom.GetScaleFactor(newPos1, newPos2, oldPos1, oldPos2, 0.5f);
+                                float scaleFactor = PinchZoom.GetScaleFactor(newPos1, newPos2, delta1, delta2, 0.5f);
                                 Vector2 translationDelta = PinchZoom.GetTranslationDelta(newPos1, newPos2,
-                                    oldPos1, oldPos2, Camera.Position, Camera.Zoom,
+                                    delta1, delta2, Camera.Position, Camera.Zoom,
                                     scaleFactor, Camera);
 
                                 // Holding zoomPanWaitTime at its maximum stops the
@@ -1926,12 +1926,12 @@ namespace Arranger
                 }
                 else if (IsPuzzleComplete)
                 {
-                    float playFieldPosX = puzzleTexture.Width;
-                    float playFieldPosY = puzzleTexture.Height;
+                    float playFieldWidth = puzzleTexture.Width;
+                    float playFieldHeight = puzzleTexture.Height;
                     if (CurrentPuzzle.PuzzleOption == 1)
                     {
-                        playFieldPosX = puzzleTexture.Height;
-                        playFieldPosY = puzzleTexture.Width;
+                        playFieldWidth = puzzleTexture.Height;
+                        playFieldHeight = puzzleTexture.Width;
                     }
 
                     #region Gamepad camera control
@@ -1945,22 +1945,22 @@ namespace Arranger
                     }
                     else if (zoomPanWaitTime == 0f)
                     {
-                        if (Camera.Position.X != playFieldPosX * .5f - GameSettings.TileSize.X * .5f
-                            || Camera.Position.Y != playFieldPosY * .5f - GameSettings.TileSize.Y * .5f)
+                        if (Camera.Position.X != playFieldWidth * .5f - GameSettings.TileSize.X * .5f
+                            || Camera.Position.Y != playFieldHeight * .5f - GameSettings.TileSize.Y * .5f)
                         {
                             // The speed grows with distance, so far offsets close quickly and near
                             // ones settle gently. Example: 100 units away gives 10 + 50 = 60 units
                             // per second.
-                            float wantedSpeed = 10f + Vector2.Distance(Camera.Position, new Vector2(playFieldPosX * .5f - GameSettings.TileSize.X * .5f,
-                                playFieldPosY * .5f - GameSettings.TileSize.Y * .5f)) * .5f;
-                            if (Camera.Position.X > playFieldPosX * .5f - GameSettings.TileSize.X * .5f)
-                                Camera.PositionX = Math.Max(playFieldPosX * .5f - GameSettings.TileSize.X * .5f, Camera.Position.X - elapsedTime * wantedSpeed);
-                            if (Camera.Position.X < playFieldPosX * .5f - GameSettings.TileSize.X * .5f)
-                                Camera.PositionX = Math.Min(playFieldPosX * .5f - GameSettings.TileSize.X * .5f, Camera.Position.X + elapsedTime * wantedSpeed);
-                            if (Camera.Position.Y > playFieldPosY * .5f - GameSettings.TileSize.Y * .5f)
-                                Camera.PositionY = Math.Max(playFieldPosY * .5f - GameSettings.TileSize.Y * .5f, Camera.Position.Y - elapsedTime * wantedSpeed);
-                            if (Camera.Position.Y < playFieldPosY * .5f - GameSettings.TileSize.Y * .5f)
-                                Camera.PositionY = Math.Min(playFieldPosY * .5f - GameSettings.TileSize.Y * .5f, Camera.Position.Y + elapsedTime * wantedSpeed);
+                            float wantedSpeed = 10f + Vector2.Distance(Camera.Position, new Vector2(playFieldWidth * .5f - GameSettings.TileSize.X * .5f,
+                                playFieldHeight * .5f - GameSettings.TileSize.Y * .5f)) * .5f;
+                            if (Camera.Position.X > playFieldWidth * .5f - GameSettings.TileSize.X * .5f)
+                                Camera.PositionX = Math.Max(playFieldWidth * .5f - GameSettings.TileSize.X * .5f, Camera.Position.X - elapsedTime * wantedSpeed);
+                            if (Camera.Position.X < playFieldWidth * .5f - GameSettings.TileSize.X * .5f)
+                                Camera.PositionX = Math.Min(playFieldWidth * .5f - GameSettings.TileSize.X * .5f, Camera.Position.X + elapsedTime * wantedSpeed);
+                            if (Camera.Position.Y > playFieldHeight * .5f - GameSettings.TileSize.Y * .5f)
+                                Camera.PositionY = Math.Max(playFieldHeight * .5f - GameSettings.TileSize.Y * .5f, Camera.Position.Y - elapsedTime * wantedSpeed);
+                            if (Camera.Position.Y < playFieldHeight * .5f - GameSettings.TileSize.Y * .5f)
+                                Camera.PositionY = Math.Min(playFieldHeight * .5f - GameSettings.TileSize.Y * .5f, Camera.Position.Y + elapsedTime * wantedSpeed);
                         }
                     }
 
@@ -1975,8 +1975,8 @@ namespace Arranger
                     }
                     else if (zoomPanWaitTime == 0f)
                     {
-                        float wantedZoomX = (float)(GameSettings.Global.screenResolution.X * .9f) / (float)playFieldPosX;
-                        float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y * .9f) / (float)playFieldPosY;
+                        float wantedZoomX = (float)(GameSettings.Global.screenResolution.X * .9f) / (float)playFieldWidth;
+                        float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y * .9f) / (float)playFieldHeight;
                         float wantedZoom = Math.Min(wantedZoomX, wantedZoomY);
 
                         if (Camera.Zoom.X > wantedZoom)

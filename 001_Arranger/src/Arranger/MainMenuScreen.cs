@@ -300,7 +300,7 @@ namespace Arranger
 
             base.Draw(elapsedTime);
 
-            float horVel = 100f * GameSettings.Global.MenuScale;
+            float fallSpeed = 100f * GameSettings.Global.MenuScale;
 
             //drawing handler
             float mul = 0.5f;
@@ -309,16 +309,16 @@ namespace Arranger
                 float r = 0;
                 float x = ((float)Math.Sin((double)(GameSettings.Global.TotalElapsedTime * ((1.5f + bubbleYMotionValue[i]) * mul) - bubbleYMotionValue[i])) + 1f);
 
-                float yVel = bubblePos[i].Y + elapsedTime * horVel * Math.Max(0.1f, bubbleXSpeedValue[i]);
+                float newY = bubblePos[i].Y + elapsedTime * fallSpeed * Math.Max(0.1f, bubbleXSpeedValue[i]);
                 float xPos = (-20f + x * 40f) * GameSettings.Global.MenuScale;
                 r = (2f - x) * 0.5f;
 
-                Vector2 _bubblePos = new Vector2(bubblePos[i].X + xPos, yVel);
+                Vector2 _bubblePos = new Vector2(bubblePos[i].X + xPos, newY);
                 Rectangle _bubbleRec = bubbleRec;
 
                 DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _bubblePos, _bubbleRec, Color.White * TransitionAlpha, r, new Vector2(_bubbleRec.Width * 0.5f, _bubbleRec.Height * 0.5f), bubbleScaleValue[i] * GameSettings.Global.MenuScale, bubbleSpriteEffect[i], 0f, 1);
                 
-                bubblePos[i].Y = yVel;
+                bubblePos[i].Y = newY;
 
                 if (bubblePos[i].Y > GameSettings.Global.screenResolution.Y + _bubbleRec.Height * GameSettings.Global.MenuScale)
                 {

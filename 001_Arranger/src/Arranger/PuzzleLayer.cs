@@ -381,7 +381,7 @@ namespace Arranger
             {
                 // The first integer is the target X and the second float the speed in pixels per
                 // second.
-                float dir = AnimationProperties[(int)AnimationType.jump].PropertiesI[0];
+                float targetX = AnimationProperties[(int)AnimationType.jump].PropertiesI[0];
                 float jumpSpeed = AnimationProperties[(int)AnimationType.jump].PropertiesF[1];
                 bool single = false;
                 if (AnimationProperties[(int)AnimationType.jump].PropertiesI.Count > 2 && AnimationProperties[(int)AnimationType.jump].PropertiesI[2] == 1)
@@ -393,16 +393,16 @@ namespace Arranger
                 // repeats in one direction.
                 if (single && this.pingPongAnimBack)
                 {
-                    dir = OrgPosition.X;
+                    targetX = OrgPosition.X;
                 }
                 // jump right
-                if (pos.X < dir)
+                if (pos.X < targetX)
                 {
                     // This moves the stored Position rather than the local copy, so progress
                     // carries over between frames.
                     Position.X += jumpSpeed * _elapsedTime;
 
-                    if (Position.X >= dir)
+                    if (Position.X >= targetX)
                     {
                         if (single)
                         {
@@ -416,11 +416,11 @@ namespace Arranger
                     pos = Position;
                 }
                     // jump left
-                else if (pos.X > dir)
+                else if (pos.X > targetX)
                 {
                     Position.X -= jumpSpeed * _elapsedTime;
 
-                    if (Position.X <= dir)
+                    if (Position.X <= targetX)
                     {
                         if (single)
                         {
@@ -444,7 +444,7 @@ namespace Arranger
 
                 // The optional third integer picks the axis: 1 moves vertically, any other value
                 // moves horizontally.
-                int dir = AnimationProperties[(int)AnimationType.jumbo].PropertiesI.Count>2? AnimationProperties[(int)AnimationType.jumbo].PropertiesI[2]:0;
+                int axis = AnimationProperties[(int)AnimationType.jumbo].PropertiesI.Count>2? AnimationProperties[(int)AnimationType.jumbo].PropertiesI[2]:0;
                 
                 // calulate jump height
                 float jumpOffset = GameSettings.Global.TotalElapsedTime * jumpSpeed % 2;
@@ -457,7 +457,7 @@ namespace Arranger
                 {
                     jumbo = MathHelper.SmoothStep(0.5f, -0.5f, jumpOffset - 1) * jumboHeight;
                 }
-                if (dir == 1)
+                if (axis == 1)
                 {
                     pos.Y = pos.Y+ jumbo;
                 }
@@ -725,7 +725,7 @@ namespace Arranger
                     this.drops[i] += offset * movementFactors[layer];
 
                     Color color = layerColors[layer];
-                    float scale2 = scale.X * dropSize[layer];
+                    float dropScale = scale.X * dropSize[layer];
                     Rectangle playArea = area;
                     // A drop leaving one edge comes back on the opposite edge at a random point
                     // along it, so the density stays even.
@@ -752,7 +752,7 @@ namespace Arranger
                     }
                     // Drops are drawn relative to the stored layer position, not to the animated
                     // pos.
-                    _spriteBatch.Draw(tex, this.Position + this.drops[i], null, color, 0.0f, origin, scale2, SpriteEffects.None, 0.0f);
+                    _spriteBatch.Draw(tex, this.Position + this.drops[i], null, color, 0.0f, origin, dropScale, SpriteEffects.None, 0.0f);
                 }
                 return;
             }

@@ -127,16 +127,16 @@ namespace Arranger
         {
             // Integer division gives the tile count per axis, e.g. a 1024 by 768 texture with 256
             // pixel tiles gives a 4 by 3 puzzle; leftover pixels are dropped.
-            int halfWidth = textureSize[0] / tileSize[0];
-            int halfHeight = textureSize[1] / tileSize[1];
+            int tilesX = textureSize[0] / tileSize[0];
+            int tilesY = textureSize[1] / tileSize[1];
 
             // Size of the puzzle
-            Point puzzleSize = new Point(halfWidth, halfHeight);
+            Point puzzleSize = new Point(tilesX, tilesY);
 
             // Option 1 swaps width and height
             if (puzzleOption == 1)
             {
-                puzzleSize = new Point(halfHeight, halfWidth);
+                puzzleSize = new Point(tilesY, tilesX);
             }
 
             // Create our component

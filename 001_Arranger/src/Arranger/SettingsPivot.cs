@@ -33,8 +33,8 @@ namespace Arranger
         /// <summary>
         /// Initializes it.
         /// </summary>
-        public SettingsPivot(string _name, PivotMenuScreen _motherPivot, SettingCategory _settingsCategory)
-            : base(_name, _motherPivot)
+        public SettingsPivot(string _name, PivotMenuScreen _motherScreen, SettingCategory _settingsCategory)
+            : base(_name, _motherScreen)
         {
             settingsCategory = _settingsCategory;
         }

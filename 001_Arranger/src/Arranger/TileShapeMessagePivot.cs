@@ -16,8 +16,8 @@ namespace Arranger
         #endregion
 
         #region Initialization ################################
-        public TileShapeMessagePivot(PivotMenuScreen _motherPivot, PuzzleListItem _puzzleItem)
-            : base(null, _motherPivot)
+        public TileShapeMessagePivot(PivotMenuScreen _motherScreen, PuzzleListItem _puzzleItem)
+            : base(null, _motherScreen)
         {
             puzzleItem = _puzzleItem;
         }

@@ -135,12 +135,12 @@ namespace Arranger
         public override int HandleInput(InputState input, bool isTouchingPlayField, bool waitingForTurn)
         {
             skipAutoScroll = false;
-            int toolPanelIndex = base.HandleInput(input, isTouchingPlayField, waitingForTurn);
+            int baseResult = base.HandleInput(input, isTouchingPlayField, waitingForTurn);
 
             // A release outside the panel turns the pressed tile into a drag onto the board. The
             // drop test compares the pointer against the panel width measured from its own screen
             // edge, so the check differs for each side.
-            if (toolPanelIndex != 0 && isTouchingPlayField == false)
+            if (baseResult != 0 && isTouchingPlayField == false)
             {
                 Vector2 mousePos = input.GetMousePosition();
                 if (mouseDownImage != -1 && waitingForTurn == false)
@@ -166,9 +166,9 @@ namespace Arranger
                     mouseDownImage = -1;
                     scrollYSpeed = 0;
                 }
-                return toolPanelIndex;
+                return baseResult;
             }
-            else if (toolPanelIndex != -1 && waitingForTurn == false)
+            else if (baseResult != -1 && waitingForTurn == false)
             {
                 // While a dragged tile is over the panel, the panel shrinks back to its narrowest
                 // width so the board stays visible.

@@ -169,22 +169,21 @@ namespace SharedClasses
                                     break;
                                 }
 
-                                // Despite its name, this flag is true when the e-mail is rejected.
                                 // The test only asks for at least 4 characters, a "." and an "@"
                                 // somewhere, plus no disallowed characters; it does not check
                                 // where they appear.
-                                bool isValidEmailAddress = false;
+                                bool isInvalidEmailAddress = false;
 
                                 if (inputValues[(int)inputFields.email].Length < 4 || !inputValues[(int)inputFields.email].Contains(".") || !inputValues[(int)inputFields.email].Contains("@"))
                                 {
-                                    isValidEmailAddress = true;
+                                    isInvalidEmailAddress = true;
                                 }
                                 else if (GameSettingsBase.ContainsIlligalEmailCharacter(inputValues[(int)inputFields.email]))
                                 {
-                                    isValidEmailAddress = true;
+                                    isInvalidEmailAddress = true;
                                 }
 
-                                if (isValidEmailAddress)
+                                if (isInvalidEmailAddress)
                                 {
                                     GameSettings.Global.DisplayMessage(string.Format(incorrectString, emailString));
                                     break;

@@ -109,22 +109,22 @@ namespace SharedClasses
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);
             // The full shift is a tenth of the screen height: 108 pixels on a 1080-pixel-high
             // screen.
-            float quarterScreen = GameSettings.Global.screenResolution.Y * 0.1f;
+            float tenthScreen = GameSettings.Global.screenResolution.Y * 0.1f;
             if ((ScreenState == ScreenState.TransitionOn || ScreenState == ScreenState.TransitionOff) && IsExiting)
             {
-                position.Y += transitionOffset * quarterScreen;
+                position.Y += transitionOffset * tenthScreen;
             }
             else if (ScreenState == ScreenState.TransitionOff && !IsExiting)
             {
-                position.Y -= transitionOffset * quarterScreen;
+                position.Y -= transitionOffset * tenthScreen;
             }
             else if (ScreenState == ScreenState.TransitionOn && IsNew)
             {
-                position.Y += transitionOffset * quarterScreen;
+                position.Y += transitionOffset * tenthScreen;
             }
             else if (ScreenState == ScreenState.TransitionOn)
             {
-                position.Y -= transitionOffset * quarterScreen;
+                position.Y -= transitionOffset * tenthScreen;
             }
 
             // Draw each menu entry in turn.

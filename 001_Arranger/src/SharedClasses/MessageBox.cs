@@ -82,12 +82,12 @@ namespace SharedClasses
             MessageBoxButton _button = buttonType;
             // The cancel title goes on the dialog's negative button; an empty string means there
             // is no cancel button (OK and YesNo).
-            string positiveButtonStr = _cancelTitle;
+            string negativeButtonStr = _cancelTitle;
             string[] otherButtons = null;
             switch (_button)
             {
                 case MessageBoxButton.OK:
-                    positiveButtonStr = "";
+                    negativeButtonStr = "";
                     otherButtons = new string[] { _okTitle };
                     break;
 
@@ -96,7 +96,7 @@ namespace SharedClasses
                     break;
 
                 case MessageBoxButton.YesNo:
-                    positiveButtonStr = "";
+                    negativeButtonStr = "";
                     // Yes and No titles are fixed and ignore _okTitle and _cancelTitle.
                     otherButtons = new string[] { "Yes", "No" };
                     break;
@@ -117,9 +117,9 @@ namespace SharedClasses
                 alert.SetIcon(global::Android.Resource.Drawable.IcDialogAlert);
 
                 int btnIndex = 0;
-                if (positiveButtonStr.Length > 0)
+                if (negativeButtonStr.Length > 0)
                 {
-                    alert.SetNegativeButton(positiveButtonStr, (sender, e) =>
+                    alert.SetNegativeButton(negativeButtonStr, (sender, e) =>
                     {
                         if (handler != null)
                             handler(sender, new MessageBoxEventArgs() { Result = MessageBoxResult.Cancel });

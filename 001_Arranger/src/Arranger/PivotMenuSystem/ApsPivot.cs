@@ -167,17 +167,17 @@ namespace Arranger.PivotMenuSystem
 
             float addH = 35 * scale;
             String str;
-            Vector2 origin2;
+            Vector2 textOrigin;
             // Centres the support graphic vertically, raised by half the bottom bar's height so it
             // does not overlap the bar.
             float y = backSourceRectangle.Height * 0.5f * scale - addH * 0.5f;
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(backSourceRectangle.Width * 0.5f * scale, y), menuitem_support_srcRec, color, 0, new Vector2(menuitem_support_srcRec.Width * 0.5f, menuitem_support_srcRec.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
 
             str = "Coming soon..";
-            origin2 = motherScreen.ScreenManager.Font.MeasureString(str) * 0.5f;
+            textOrigin = motherScreen.ScreenManager.Font.MeasureString(str) * 0.5f;
             // The caption sits halfway between the card's top and the graphic's centre, moved up
             // by a quarter of the graphic's height.
-            DrawingManager.DrawOnHudLayer(motherScreen.ScreenManager.Font, str, _position + new Vector2(backSourceRectangle.Width * 0.5f * scale, y*0.5f - menuitem_support_srcRec.Height*0.25f*scale), color, 0, origin2, scale * 0.55f, SpriteEffects.None, 0, 1);
+            DrawingManager.DrawOnHudLayer(motherScreen.ScreenManager.Font, str, _position + new Vector2(backSourceRectangle.Width * 0.5f * scale, y*0.5f - menuitem_support_srcRec.Height*0.25f*scale), color, 0, textOrigin, scale * 0.55f, SpriteEffects.None, 0, 1);
 
             // Draws the bottom bar 35 scaled pixels tall, spanning the same 14-pixel inset as the
             // panel and ending 14 pixels above the card's bottom.
@@ -185,10 +185,10 @@ namespace Arranger.PivotMenuSystem
             // The button icon is placed at 85% of the card width, on the right side of the bar.
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(backSourceRectangle.Width * 0.85f * scale, (h * 1 - 14) * scale - addH * 0.5f), menuitem_supportbtn_srcRec, color, 0, new Vector2(menuitem_supportbtn_srcRec.Width * 0.5f, menuitem_supportbtn_srcRec.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
             str = "READ MORE";
-            origin2 = motherScreen.ScreenManager.Font.MeasureString(str) * 0.5f;
+            textOrigin = motherScreen.ScreenManager.Font.MeasureString(str) * 0.5f;
             // The label is drawn 2 pixels below the bar's centre so it lines up visually with the
             // button.
-            DrawingManager.DrawOnHudLayer(motherScreen.ScreenManager.Font, str, _position + new Vector2(backSourceRectangle.Width * 0.5f * scale, (h * 1 - 14+2) * scale - addH * 0.5f), new Color(49, 127, 184) * _alpha, 0, origin2, scale * 0.6f, SpriteEffects.None, 0, 1);
+            DrawingManager.DrawOnHudLayer(motherScreen.ScreenManager.Font, str, _position + new Vector2(backSourceRectangle.Width * 0.5f * scale, (h * 1 - 14+2) * scale - addH * 0.5f), new Color(49, 127, 184) * _alpha, 0, textOrigin, scale * 0.6f, SpriteEffects.None, 0, 1);
         }
     }
 }

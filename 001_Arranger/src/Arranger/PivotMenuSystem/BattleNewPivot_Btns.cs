@@ -232,24 +232,24 @@ namespace Arranger.PivotMenuSystem
                 return;
             // Illegal-character and length checks run on the trimmed text; that same text is what
             // gets searched.
-            string sender = username.Trim();
+            string user = username.Trim();
 
-            if (GameSettingsBase.ContainsIlligalEmailCharacter(sender))
+            if (GameSettingsBase.ContainsIlligalEmailCharacter(user))
             {
                 GameSettings.Global.DisplayMessage(StringsBase.Get("msg_nouser_title"), StringsBase.Get("msg_nousername"));
                 return;
             }
             // Only three or more characters start a search. Shorter input gets the no-user
             // message.
-            if (sender.Length > 2)
+            if (user.Length > 2)
             {
-                lastSearchUserName = sender;
+                lastSearchUserName = user;
                 // The busy state is checked again here because the dialog may have stayed open
                 // while another call began.
                 if (GameSettings.Global.CurrentWebServiceUserAction == GameSettingsBase.WebServiceUserAction.none)
                 {
                     GameSettings.Global.GlobalServices_FindFriendCompletedEH += new MexondGamesServices.UserDataEventHandler(Global_GlobalServices_FindFriendCompletedEH);
-                    GameSettings.Global.GlobalServices_FindFriend(sender, false);
+                    GameSettings.Global.GlobalServices_FindFriend(user, false);
                 }
             }
             else

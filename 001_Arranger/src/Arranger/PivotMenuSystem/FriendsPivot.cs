@@ -238,11 +238,11 @@ namespace Arranger.PivotMenuSystem
                     {
                         Rectangle backRec = BattleScreen.BattleMenuMaterial.GetTileByName("menuitem_long").SourceRectangle;
                         Rectangle delRec = BattleScreen.BattleMenuMaterial.GetTileByName("menuitem_delete").SourceRectangle;
-                        Rectangle questionRec = BattleScreen.BattleMenuMaterial.GetTileByName("ico_plus").SourceRectangle;
+                        Rectangle plusRec = BattleScreen.BattleMenuMaterial.GetTileByName("ico_plus").SourceRectangle;
 
                         menuItems.Clear();
 
-                        ThinPivotItem menuItem = new ThinPivotItem(null, this, BattleScreen.BattleMenuMaterial.Texture, questionRec, backRec, null);
+                        ThinPivotItem menuItem = new ThinPivotItem(null, this, BattleScreen.BattleMenuMaterial.Texture, plusRec, backRec, null);
                         menuItem.Selected += new EventHandler<EventArgs>(menuItem_addFriend_Selected);
                         AddMenuItem(menuItem);
 

@@ -152,18 +152,18 @@ namespace Arranger.PivotMenuSystem
                     DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.5f * scale)), blank_srcRec,
                        Color.Black * 0.4f * _alpha, 0.0f, new Vector2(blank_srcRec.Width * 0.5f, blank_srcRec.Height * 1f), new Vector2(tile_width * scale, tile_height * scale * 0.2f) / blank_srcRec.Width, SpriteEffects.None, 0.0f);
                 }
-                float scale2 = 0.55f * scale;
+                float titleScale = 0.55f * scale;
                 // The title's origin is its bottom centre, so the text rests just above the bottom
                 // edge of the bottom-right cell.
-                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_sub, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.52f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_sub) * new Vector2(0.5f, 1f), scale2, SpriteEffects.None, 0.0f);
+                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_sub, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.52f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_sub) * new Vector2(0.5f, 1f), titleScale, SpriteEffects.None, 0.0f);
             }
 
             if (title_main != null)
             {
-                float scale2 = 0.55f * scale;
+                float titleScale = 0.55f * scale;
                 // The main title is centred slightly below the middle of the bottom-right cell and
                 // drawn 1.6 times larger than the subtitle.
-                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_main, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.12f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_main) * new Vector2(0.5f, 0.5f), scale2 * 1.6f, SpriteEffects.None, 0.0f);
+                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_main, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.12f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_main) * new Vector2(0.5f, 0.5f), titleScale * 1.6f, SpriteEffects.None, 0.0f);
             }
         }
     }

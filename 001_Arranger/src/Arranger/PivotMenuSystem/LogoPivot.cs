@@ -175,24 +175,24 @@ namespace Arranger.PivotMenuSystem
             {
                 clr = Color.White * arrowAlpha * alpha * motherScreen.TransitionAlpha;
 
-                Vector2 direction = new Vector2(itemPos.X, itemPos.Y + height * 0.5f);
+                Vector2 arrowPos = new Vector2(itemPos.X, itemPos.Y + height * 0.5f);
                 // The left arrow is anchored at its left edge, and the right arrow is mirrored and
                 // anchored at its right edge, so both sit flush inside the category bounds.
-                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, direction, arrowTexture, clr, 0, new Vector2(0f, arrowTexture.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
-                direction.X = itemPos.X + width;
-                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, direction, arrowTexture, clr, 0, new Vector2(arrowTexture.Width, arrowTexture.Height * 0.5f), scale, SpriteEffects.FlipHorizontally, 0, 1);
+                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, arrowPos, arrowTexture, clr, 0, new Vector2(0f, arrowTexture.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
+                arrowPos.X = itemPos.X + width;
+                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, arrowPos, arrowTexture, clr, 0, new Vector2(arrowTexture.Width, arrowTexture.Height * 0.5f), scale, SpriteEffects.FlipHorizontally, 0, 1);
             }
             else 
             {
                 clr = Color.White * arrowAlpha * alpha * motherScreen.TransitionAlpha;
 
-                Vector2 direction = new Vector2(itemPos.X + width*0.5f, itemPos.Y);
+                Vector2 arrowPos = new Vector2(itemPos.X + width*0.5f, itemPos.Y);
                 // Rotated a quarter turn to point along the vertical scroll axis, at the top and
                 // bottom edges.
-                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, direction, arrowTexture, clr,
+                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, arrowPos, arrowTexture, clr,
                     MathHelper.PiOver2, new Vector2(0, arrowTexture.Height * 0.5f), scale, SpriteEffects.None, 0, 1);
-                direction.Y = itemPos.Y + height;
-                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, direction, arrowTexture, clr,
+                arrowPos.Y = itemPos.Y + height;
+                DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, arrowPos, arrowTexture, clr,
                     MathHelper.PiOver2, new Vector2(arrowTexture.Width, arrowTexture.Height * 0.5f), scale, SpriteEffects.FlipHorizontally, 0, 1);
             }
         }

@@ -217,9 +217,9 @@ namespace Arranger.PivotMenuSystem
 
         }
 
-        private void ShowShapedTileMessage(PuzzleListItem _ppi, bool _doReset, bool _exitScreen)
+        private void ShowShapedTileMessage(PuzzleListItem _pli, bool _doReset, bool _exitScreen)
         {
-            TileShapeMessageScreen tsms = new TileShapeMessageScreen(_ppi, _doReset, _exitScreen);
+            TileShapeMessageScreen tsms = new TileShapeMessageScreen(_pli, _doReset, _exitScreen);
             tsms.Accepted += new EventHandler<TileShapeMessageScreen.TileShapeMessageEventArgs>(shapeMessage_Accepted);
             motherScreen.ScreenManager.AddScreen(tsms);
         }

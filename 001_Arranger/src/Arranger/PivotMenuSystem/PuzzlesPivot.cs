@@ -410,11 +410,11 @@ namespace Arranger.PivotMenuSystem
             }
         }
 
-        void ShowShapedTileMessage(PuzzleListItem _ppi, bool _doReset)
+        void ShowShapedTileMessage(PuzzleListItem _pli, bool _doReset)
         {
             TileShapeMessageScreen shapeMessage;
             
-            shapeMessage = new TileShapeMessageScreen(_ppi, _doReset, false);
+            shapeMessage = new TileShapeMessageScreen(_pli, _doReset, false);
             shapeMessage.Accepted += new EventHandler<TileShapeMessageScreen.TileShapeMessageEventArgs>(shapeMessage_Accepted);
             motherScreen.ScreenManager.AddScreen(shapeMessage);
         }

@@ -102,14 +102,14 @@ namespace SharedClasses.PivotMenuSystem
 			if (name != null)
 			{
 				// calculate length and position of name text
-				Vector2 text = PivotCategory.font.MeasureString(name);
+				Vector2 textSize = PivotCategory.font.MeasureString(name);
 				// Pivot at the text's bottom-left, so the name grows upward from textOffset.
-				textPivot = text * new Vector2(0, 1);
+				textPivot = textSize * new Vector2(0, 1);
                 textOffset = new Vector2((float)PivotCategory.tileTextOffset.X, (float)(backSourceRectangle.Height - PivotCategory.tileTextOffset.Y)) * GameSettings.Global.MenuScale;
 				// Shrinks the name to fit the tile width minus both side offsets, never above
 				// tileFontScale; e.g. a 200 px back with offset 10 and text 360 wide gives 180/360
 				// = 0.5 before MenuScale.
-				nameScale = Math.Min(PivotCategory.tileFontScale, (float)(backSourceRectangle.Width - PivotCategory.tileTextOffset.X * 2) / text.X) * GameSettings.Global.MenuScale;
+				nameScale = Math.Min(PivotCategory.tileFontScale, (float)(backSourceRectangle.Width - PivotCategory.tileTextOffset.X * 2) / textSize.X) * GameSettings.Global.MenuScale;
 			}
             // Define some helper variables, which are used when drawing the
             // background of this menu item.
