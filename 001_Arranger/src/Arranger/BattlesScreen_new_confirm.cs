@@ -144,7 +144,7 @@ namespace Arranger
             // scale 1 it starts at x = 150.
             Vector2 backgroundPos = new Vector2((GameSettings.Global.screenResolution.X - width * GameSettings.Global.MenuScale) * 0.5f, (GameSettings.Global.screenResolution.Y - height * GameSettings.Global.MenuScale) * 0.5f);
 
-            ScreenManager.DrawBigBackSplit(1, backgroundPos, GameSettings.Global.MenuScale, btnColor, true, false, (int)height, (int)(80), true, width);
+            ScreenManager.DrawBigBackSplit(1, backgroundPos, GameSettings.Global.MenuScale, btnColor, true, false, (int)height, 80, true, width);
 
             DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture,
                 new Vector2(GameSettings.Global.screenResolution.X * 0.5f, backgroundPos.Y + 100 * GameSettings.Global.MenuScale), puzzleThumb_srcRec, btnColor,

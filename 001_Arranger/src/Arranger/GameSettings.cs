@@ -119,7 +119,7 @@ namespace Arranger
                 {
                     try
                     {
-                        LoadPuzzleList((int)i, listNames[i], contentManager);
+                        LoadPuzzleList(i, listNames[i], contentManager);
                         listNames[i] = null;
                     }
                     catch { errorStarted = true; }
@@ -130,7 +130,7 @@ namespace Arranger
                 for (int i = 0; i < listNames.Length; i++)
                     if (listNames[i] != null)
                     {
-                        LoadPuzzleList((int)i, listNames[i], contentManager);
+                        LoadPuzzleList(i, listNames[i], contentManager);
                     }
             }
 

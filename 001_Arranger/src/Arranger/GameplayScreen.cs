@@ -352,8 +352,8 @@ namespace Arranger
             // Example: 1280x720 screen, toolbar 105 on the right, picture 1000x600 with padding
             // 10: X gives 1175/1010 ≈ 1.16, Y gives 720/610 ≈ 1.18, so the zoom is 1.16 if
             // DPIScale is at least that.
-            float wantedZoomX = (float)(GameSettings.Global.screenResolution.X - (screenLeftInPadding + screenRightInPadding)) / (playFieldWidth + PuzzleTexturePadding);
-            float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y - (screenUpInPadding + screenDownInPadding)) / (playFieldHeight + PuzzleTexturePadding);
+            float wantedZoomX = (GameSettings.Global.screenResolution.X - (screenLeftInPadding + screenRightInPadding)) / (playFieldWidth + PuzzleTexturePadding);
+            float wantedZoomY = (GameSettings.Global.screenResolution.Y - (screenUpInPadding + screenDownInPadding)) / (playFieldHeight + PuzzleTexturePadding);
             float wantedZoom = Math.Min(1f * GameSettings.Global.DPIScale, Math.Min(wantedZoomX, wantedZoomY));
             Camera.Zoom = new Vector2(wantedZoom);
             // The camera centre is the middle of the picture, moved back half a tile because tiles
@@ -738,7 +738,7 @@ namespace Arranger
             else if (flipH) effect = SpriteEffects.FlipHorizontally;
             else if (invert) effect = SpriteEffects.FlipVertically;
 
-            screenManager.SpriteBatch.Draw(shapes_material.Texture, basePos, jigsource, tint, (float)rotation, new Vector2(jigsource.Width, jigsource.Height) * pivot,
+            screenManager.SpriteBatch.Draw(shapes_material.Texture, basePos, jigsource, tint, rotation, new Vector2(jigsource.Width, jigsource.Height) * pivot,
                 scale, effect, 0f);
         }
 
@@ -1975,8 +1975,8 @@ namespace Arranger
                     }
                     else if (zoomPanWaitTime == 0f)
                     {
-                        float wantedZoomX = (float)(GameSettings.Global.screenResolution.X * .9f) / (float)playFieldWidth;
-                        float wantedZoomY = (float)(GameSettings.Global.screenResolution.Y * .9f) / (float)playFieldHeight;
+                        float wantedZoomX = GameSettings.Global.screenResolution.X * .9f / playFieldWidth;
+                        float wantedZoomY = GameSettings.Global.screenResolution.Y * .9f / playFieldHeight;
                         float wantedZoom = Math.Min(wantedZoomX, wantedZoomY);
 
                         if (Camera.Zoom.X > wantedZoom)
@@ -2383,7 +2383,7 @@ namespace Arranger
                     {
                         // The message is scaled to at most half the screen width, and never above
                         // DPIScale.
-                        float scale = Math.Min(GameSettings.Global.DPIScale, (float)GameSettings.Global.screenResolution.X / (float)(puzzleCompleteTexture.Width * 2f));
+                        float scale = Math.Min(GameSettings.Global.DPIScale, (float)GameSettings.Global.screenResolution.X / (puzzleCompleteTexture.Width * 2f));
 
                         #region messatge
                         // messageta

@@ -307,7 +307,7 @@ namespace Arranger
             for (int i = 0; i < bubblePos.Length; i++)
             {
                 float r = 0;
-                float x = ((float)Math.Sin((double)(GameSettings.Global.TotalElapsedTime * ((1.5f + bubbleYMotionValue[i]) * mul) - bubbleYMotionValue[i])) + 1f);
+                float x = ((float)Math.Sin(GameSettings.Global.TotalElapsedTime * ((1.5f + bubbleYMotionValue[i]) * mul) - bubbleYMotionValue[i]) + 1f);
 
                 float newY = bubblePos[i].Y + elapsedTime * fallSpeed * Math.Max(0.1f, bubbleXSpeedValue[i]);
                 float xPos = (-20f + x * 40f) * GameSettings.Global.MenuScale;

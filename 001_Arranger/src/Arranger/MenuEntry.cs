@@ -123,7 +123,7 @@ namespace Arranger
         [System.Reflection.ObfuscationAttribute(Feature = "renaming")]
         public virtual int GetHeight(MenuScreen screen)
         {
-            return (int)(screen.ScreenManager.Font.LineSpacing * 2);
+            return screen.ScreenManager.Font.LineSpacing * 2;
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Arranger
 
             if (Darken)
             {
-                ScreenManager.FadeBackBufferToBlack((1f - (float)TransitionPosition) * 0.6f, 1);
+                ScreenManager.FadeBackBufferToBlack((1f - TransitionPosition) * 0.6f, 1);
             }
 
             // Squaring TransitionPosition eases the slide, so it moves slowly near the resting

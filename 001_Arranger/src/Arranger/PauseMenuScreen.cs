@@ -278,7 +278,7 @@ namespace Arranger
 				}
 				// Fit within 80% of the screen width and of the height left under the bar, but
 				// never beyond half the DPI scale.
-				float prevScale = (float)Math.Min(GameSettings.Global.DPIScale * 0.5f, Math.Min(GameSettings.Global.screenResolution.X * 0.8f / puzzleWidth, (GameSettings.Global.screenResolution.Y * 0.8f - (ingamemenu_back_srcRec.Height * 1.2f * GameSettings.Global.MenuScale)) / puzzleHeight));
+				float prevScale = Math.Min(GameSettings.Global.DPIScale * 0.5f, Math.Min(GameSettings.Global.screenResolution.X * 0.8f / puzzleWidth, (GameSettings.Global.screenResolution.Y * 0.8f - (ingamemenu_back_srcRec.Height * 1.2f * GameSettings.Global.MenuScale)) / puzzleHeight));
 
 				DrawingManager.DrawOnHudLayer(GameplayScreen.puzzleTexture, new Vector2(GameSettings.Global.screenResolution.X * 0.5f, (GameSettings.Global.screenResolution.Y * 0.5f) + (ingamemenu_back_srcRec.Height * 1.1f * GameSettings.Global.MenuScale * 0.5f)),
 					null, Color.White * this.TransitionAlpha, prevAngle, new Vector2(GameplayScreen.puzzleTexture.Width * 0.5f, GameplayScreen.puzzleTexture.Height * 0.5f), prevScale);

@@ -240,7 +240,7 @@ namespace Arranger
             // only draw one picture for animation type none_last
             if (AnimationProperties.ContainsKey((int)AnimationType.none_last))
             {
-                float animSpeed = (float)AnimationProperties[(int)AnimationType.none_last].PropertiesF[0];
+                float animSpeed = AnimationProperties[(int)AnimationType.none_last].PropertiesF[0];
                 // Ping-pong frame index: the cycle is 2*N-2 steps long, so with 4 textures pic
                 // runs 0..5 and maps to 0,1,2,3,2,1. With a single texture the modulus is zero.
                 int pic = (int)(GameSettings.Global.TotalElapsedTime / animSpeed % (this.Texture.Length*2 -2));
@@ -477,10 +477,10 @@ namespace Arranger
                 float random1 = 0;
                 float random2 = 0;
 
-                animSpeed = (float)AnimationProperties[(int)AnimationType.repeatXYRandomStartSpeed].PropertiesF[0];
+                animSpeed = AnimationProperties[(int)AnimationType.repeatXYRandomStartSpeed].PropertiesF[0];
                 if (AnimationProperties[(int)AnimationType.repeatXYRandomStartSpeed].PropertiesF.Count > 1)
                 {
-                    animSpeed2 = (float)AnimationProperties[(int)AnimationType.repeatXYRandomStartSpeed].PropertiesF[1];
+                    animSpeed2 = AnimationProperties[(int)AnimationType.repeatXYRandomStartSpeed].PropertiesF[1];
                 }
                 // random start offset?	
                 if (animSpeed > 0)
@@ -523,16 +523,16 @@ namespace Arranger
                 float randX = -20f + (ran * 40);
                 // Travels at least the picture height, or further when the sprite starts low
                 // enough that it has to clear its own half height before leaving the top.
-                float randY = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * (float)Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
+                float randY = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
                 if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
                 {
                     randY = randX;
-                    randX = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * (float)Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));
+                    randX = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));
                 }
                 pos.Y += randY;
                 pos.X += randX;
                 // only draw on screen
-                if (pos.Y < -tex.Height * (float)0.5f * scale.Y)
+                if (pos.Y < -tex.Height * 0.5f * scale.Y)
                 {
                     return;
                 }
@@ -547,21 +547,21 @@ namespace Arranger
 				// cycle, and the optional third value speeds up the sideways sway.
 				if (AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF.Count >1)
 				{
-					animSpeed = (float)AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[1];
+					animSpeed = AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[1];
 				}
 				float speedScale = 1f;
                 if (AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF.Count > 2)
                 {
-                    speedScale = (float)AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[2];
+                    speedScale = AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[2];
                 }
 
                 float ran = (float)Math.Sin((GameSettings.Global.TotalElapsedTime * ((1.5f + this.randomFloat) * speedScale)) - this.randomFloat) + 1f;
                 float randX = -20f + (ran * 40);
-                float randY = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * (float)Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
+                float randY = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
                 if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
                 {
                     randY = randX;
-                    randX = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * (float)Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));
+                    randX = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));
                 }
                 // ran lies in 0..2, so this adds a tilt between 0 and 1 radian that follows the
                 // sway.
@@ -569,7 +569,7 @@ namespace Arranger
                 pos.Y += randY;
                 pos.X += randX;
                 // only draw on screen
-                if (pos.Y < -tex.Height * (float)0.5f * scale.Y)
+                if (pos.Y < -tex.Height * 0.5f * scale.Y)
                 {
                     return;
                 }

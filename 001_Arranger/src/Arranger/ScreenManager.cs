@@ -227,7 +227,7 @@ namespace Arranger
 			totalGameTime += elapsedTime;
 			AudioManager.Update(elapsedTime);
 
-            fps_elapsed_time += (float)elapsedTime;
+            fps_elapsed_time += elapsedTime;
 
             // Frame counts are sampled over half a second when the target rate is below 40 fps and
             // over a quarter second otherwise; the multiplier scales the count to frames per

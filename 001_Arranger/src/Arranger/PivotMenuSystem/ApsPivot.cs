@@ -154,7 +154,7 @@ namespace Arranger.PivotMenuSystem
 
             // Two pixels are trimmed from the height so the background frame sits inside the
             // card's cell.
-            int h = (int)(backSourceRectangle.Height - 2);
+            int h = backSourceRectangle.Height - 2;
 
             int w = backSourceRectangle.Width;
             ArrangerGame.screenManager.DrawBigBackSplit(1, _position, scale, color, false, false, h, 40, false, w);

@@ -28,7 +28,7 @@ namespace Arranger.PivotMenuSystem
                     APivotMenuItem a_pmi = null;
                         a_pmi = new BattleNewPuzzleItem(null, this, thumbTexture, ArrangerGame.screenManager.menuItemBack, i, j);
                         a_pmi.Selected += new System.EventHandler<System.EventArgs>(pmi_Selected);
-                    AddMenuItem((PivotMenuItem)a_pmi);
+                    AddMenuItem(a_pmi);
                 }
             }
             // Sets the sort direction and the row or column limit for the current scroll direction

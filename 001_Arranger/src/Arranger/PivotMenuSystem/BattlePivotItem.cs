@@ -82,8 +82,8 @@ namespace Arranger.PivotMenuSystem
             }
 
             // Two pixels are taken off the height before the split background is drawn.
-            int height = (int)(backSourceRectangle.Height - 2);
-            int width = (int)backSourceRectangle.Width;
+            int height = backSourceRectangle.Height - 2;
+            int width = backSourceRectangle.Width;
 
             ArrangerGame.screenManager.DrawBigBackSplit(1, _position, GameSettings.Global.MenuScale, spriteColor, false, false, height, 40, false, (float)width);
 

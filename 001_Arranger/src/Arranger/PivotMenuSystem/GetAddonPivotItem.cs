@@ -113,17 +113,17 @@ namespace Arranger.PivotMenuSystem
                 Vector2 halfTile = new Vector2((float)tile_width * 0.5f, (float)tile_height * 0.5f);
                 // Scale for the small icons so two of them plus a gap fit in one cell; e.g.
                 // tile_width 120 and gap 4 give 116/240 ≈ 0.483 before MenuScale.
-                float mul = (float)(tile_width - (float)gap) / (float)(tile_width * 2);
+                float mul = (tile_width - gap) / (float)(tile_width * 2);
                 mul *= scale;
                 if (tile_srcRecs.Length >= 6)
                 {
                     DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX0, posY0), tile_srcRecs[0], color_main, 0.0f, halfTile, scale, SpriteEffects.None, 0.0f);
                     // Entries 1-4 form a 2x2 block of small icons inside the top-right cell, each
                     // offset by half a small icon plus half the gap from the cell centre.
-                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 - (float)(tile_width * mul * 0.5f + (gap * 0.5f * scale)), posY0 - (float)(tile_height * mul * 0.5f + (gap * 0.5f * scale))), tile_srcRecs[1], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
-                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 - (float)(tile_width * mul * 0.5f + (gap * 0.5f * scale)), posY0 + (float)(tile_height * mul * 0.5f + (gap * 0.5f * scale))), tile_srcRecs[2], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
-                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 + (float)(tile_width * mul * 0.5f + (gap * 0.5f * scale)), posY0 - (float)(tile_height * mul * 0.5f + (gap * 0.5f * scale))), tile_srcRecs[3], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
-                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 + (float)(tile_width * mul * 0.5f + (gap * 0.5f * scale)), posY0 + (float)(tile_height * mul * 0.5f + (gap * 0.5f * scale))), tile_srcRecs[4], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
+                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 - (tile_width * mul * 0.5f + gap * 0.5f * scale), posY0 - (tile_height * mul * 0.5f + gap * 0.5f * scale)), tile_srcRecs[1], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
+                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 - (tile_width * mul * 0.5f + gap * 0.5f * scale), posY0 + (tile_height * mul * 0.5f + gap * 0.5f * scale)), tile_srcRecs[2], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
+                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 + (tile_width * mul * 0.5f + gap * 0.5f * scale), posY0 - (tile_height * mul * 0.5f + gap * 0.5f * scale)), tile_srcRecs[3], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
+                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1 + (tile_width * mul * 0.5f + gap * 0.5f * scale), posY0 + (tile_height * mul * 0.5f + gap * 0.5f * scale)), tile_srcRecs[4], color_main, 0.0f, halfTile, mul, SpriteEffects.None, 0.0f);
                     DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1, posY1), tile_srcRecs[5], color_main, 0.0f, halfTile, scale, SpriteEffects.None, 0.0f);
                     // The cart takes the bottom-left cell, nudged 5 units left.
                     DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX0 - 5 * scale, posY1), cart_srcRec, color_main, 0.0f, new Vector2(cart_srcRec.Width * 0.5f, cart_srcRec.Height * 0.5f), scale, SpriteEffects.None, 0.0f);
@@ -149,13 +149,13 @@ namespace Arranger.PivotMenuSystem
                 // of a tile high, so the pack name stays readable over the icon.
                 if (cart_displayed)
                 {
-                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.5f * scale)), blank_srcRec,
+                    DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, _position + new Vector2(posX1, posY1 + tile_height * 0.5f * scale), blank_srcRec,
                        Color.Black * 0.4f * _alpha, 0.0f, new Vector2(blank_srcRec.Width * 0.5f, blank_srcRec.Height * 1f), new Vector2(tile_width * scale, tile_height * scale * 0.2f) / blank_srcRec.Width, SpriteEffects.None, 0.0f);
                 }
                 float titleScale = 0.55f * scale;
                 // The title's origin is its bottom centre, so the text rests just above the bottom
                 // edge of the bottom-right cell.
-                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_sub, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.52f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_sub) * new Vector2(0.5f, 1f), titleScale, SpriteEffects.None, 0.0f);
+                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_sub, _position + new Vector2(posX1, posY1 + tile_height * 0.52f * scale), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_sub) * new Vector2(0.5f, 1f), titleScale, SpriteEffects.None, 0.0f);
             }
 
             if (title_main != null)
@@ -163,7 +163,7 @@ namespace Arranger.PivotMenuSystem
                 float titleScale = 0.55f * scale;
                 // The main title is centred slightly below the middle of the bottom-right cell and
                 // drawn 1.6 times larger than the subtitle.
-                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_main, _position + new Vector2(posX1, posY1 + (float)(tile_height * 0.12f * scale)), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_main) * new Vector2(0.5f, 0.5f), titleScale * 1.6f, SpriteEffects.None, 0.0f);
+                DrawingManager.DrawOnHudLayer(ArrangerGame.screenManager.Font, title_main, _position + new Vector2(posX1, posY1 + tile_height * 0.12f * scale), color_main, 0.0f, ArrangerGame.screenManager.Font.MeasureString(title_main) * new Vector2(0.5f, 0.5f), titleScale * 1.6f, SpriteEffects.None, 0.0f);
             }
         }
     }

@@ -86,7 +86,7 @@ namespace Arranger.PivotMenuSystem
             }
             // Height is two less than the back rectangle; both sizes are in unscaled pixels, and
             // scale is applied when drawing.
-            int height = (int)(backSourceRectangle.Height - 2), width = backSourceRectangle.Width;
+            int height = backSourceRectangle.Height - 2, width = backSourceRectangle.Width;
             ArrangerGame.screenManager.DrawBigBackSplit(1, _position, scale, foreColor, false, false, height, 40, false, width);
             Vector2 origin = new Vector2(blank_srcRec.Width * .5f, blank_srcRec.Height * .5f);
             // The fill sits 14 px in from each side, 28 in total, and scales the blank tile to

@@ -127,7 +127,7 @@ namespace SharedClasses.Helpers
       scale = 1f;
       backTexture = _backTexture;
       backSourceRectangle = _backSourceRectangle;
-      int width = (int)_backSourceRectangle.Width, height = (int)_backSourceRectangle.Height;
+      int width = _backSourceRectangle.Width, height = _backSourceRectangle.Height;
       touchArea = new Rectangle(-5000, -5000, width, height);
       orgTouchAreaSize = new Point(width, height);
       position = new Vector2(-5000);

@@ -468,8 +468,8 @@ namespace SharedClasses.PivotMenuSystem
                 {
                     // The hit box is the measured title text scaled the same way it is drawn,
                     // anchored at the last draw position.
-                    if ((_input.NewClick && InputHelper.ClickedOnObject(_input.ClickPosition, lastDrawPosition, (int)((float)nameSize.X * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale), (int)((float)nameSize.Y * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale))) ||
-                        (_input.IsMouseDown() && InputHelper.ClickedOnObject(_input.GetMousePosition(), lastDrawPosition, (int)((float)nameSize.X * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale), (int)((float)nameSize.Y * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale))))
+                    if ((_input.NewClick && InputHelper.ClickedOnObject(_input.ClickPosition, lastDrawPosition, (int)(nameSize.X * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale), (int)(nameSize.Y * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale))) ||
+                        (_input.IsMouseDown() && InputHelper.ClickedOnObject(_input.GetMousePosition(), lastDrawPosition, (int)(nameSize.X * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale), (int)(nameSize.Y * GameSettings.Global.MenuScale * PivotCategory.categoryFontScale))))
                     {
                         // A new click fires NameClicked; a held mouse only shows the pressed
                         // state.

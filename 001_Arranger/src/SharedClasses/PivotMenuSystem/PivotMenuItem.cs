@@ -105,11 +105,11 @@ namespace SharedClasses.PivotMenuSystem
 				Vector2 textSize = PivotCategory.font.MeasureString(name);
 				// Pivot at the text's bottom-left, so the name grows upward from textOffset.
 				textPivot = textSize * new Vector2(0, 1);
-                textOffset = new Vector2((float)PivotCategory.tileTextOffset.X, (float)(backSourceRectangle.Height - PivotCategory.tileTextOffset.Y)) * GameSettings.Global.MenuScale;
+                textOffset = new Vector2(PivotCategory.tileTextOffset.X, backSourceRectangle.Height - PivotCategory.tileTextOffset.Y) * GameSettings.Global.MenuScale;
 				// Shrinks the name to fit the tile width minus both side offsets, never above
 				// tileFontScale; e.g. a 200 px back with offset 10 and text 360 wide gives 180/360
 				// = 0.5 before MenuScale.
-				nameScale = Math.Min(PivotCategory.tileFontScale, (float)(backSourceRectangle.Width - PivotCategory.tileTextOffset.X * 2) / textSize.X) * GameSettings.Global.MenuScale;
+				nameScale = Math.Min(PivotCategory.tileFontScale, (backSourceRectangle.Width - PivotCategory.tileTextOffset.X * 2) / textSize.X) * GameSettings.Global.MenuScale;
 			}
             // Define some helper variables, which are used when drawing the
             // background of this menu item.
@@ -151,7 +151,7 @@ namespace SharedClasses.PivotMenuSystem
 					Vector2 clickPos = hasClick ? _input.ClickPosition : _input.GetMousePosition();
 					// Hit area is cells times the scaled item size, each cast to int separately,
 					// so it can be a few pixels smaller than the drawn tile.
-					if (InputHelper.ClickedOnObject(clickPos, this.lastDrawPosition, (int)(this.Width * (int)(itemSize.X * GameSettings.Global.MenuScale)), (int)(this.Height * (int)(itemSize.Y * GameSettings.Global.MenuScale))))
+					if (InputHelper.ClickedOnObject(clickPos, this.lastDrawPosition, this.Width * (int)(itemSize.X * GameSettings.Global.MenuScale), this.Height * (int)(itemSize.Y * GameSettings.Global.MenuScale)))
 					{
 						if (hasClick)
 						{

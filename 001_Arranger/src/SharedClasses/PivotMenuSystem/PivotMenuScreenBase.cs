@@ -229,7 +229,7 @@ namespace SharedClasses.PivotMenuSystem
 
                 if (blank_srcrec.Width > 0)
                 {
-                    int lineOffset = (int)((float)5 * GameSettings.Global.MenuScale * PivotCategory.btn_draw_scale);
+                    int lineOffset = (int)(5f * GameSettings.Global.MenuScale * PivotCategory.btn_draw_scale);
                     btnLine_Rectangle.Width = GameSettings.Global.screenResolution.X;
                     btnLine_Rectangle.Height = backBtn_Rectangle.Height + lineOffset * 2;
                     btnLine_Rectangle.X = 0;
@@ -288,19 +288,19 @@ namespace SharedClasses.PivotMenuSystem
 						{
 							if ((int)scrollDirection == 0)
 							{
-								position.X += cat.Width + (float)spacing;
+								position.X += cat.Width + spacing;
 							}
 							else
 							{
-								position.Y += cat.Width + (float)spacing;
+								position.Y += cat.Width + spacing;
 							}
-							totalWidth += cat.Width + (float)spacing;
+							totalWidth += cat.Width + spacing;
 						}
 					}
 
 					// No trailing gap after the last category.
 					if (categories.Count > 0)
-						totalWidth -= (float)spacing;
+						totalWidth -= spacing;
 
 					if (refresh_TotalWidth == true)
 					{
@@ -600,7 +600,7 @@ namespace SharedClasses.PivotMenuSystem
 			{
 				// Quadratic ease: slides by up to 1.5 screen heights, upward when transitioning
 				// off.
-				float TransPos_pow2 = (float)Math.Pow((double)this.TransitionPosition, 2.0);
+				float TransPos_pow2 = (float)Math.Pow(this.TransitionPosition, 2.0);
                 if (this.ScreenState == ScreenState.TransitionOff)
 				{
 					TransPos_pow2 = -TransPos_pow2;
@@ -647,11 +647,11 @@ namespace SharedClasses.PivotMenuSystem
 					{
 						if ((int)scrollDirection == 0)
 						{
-							position.X += cat.Width + (float)spacing;
+							position.X += cat.Width + spacing;
 						}
 						else
 						{
-							position.Y += cat.Width + (float)spacing;
+							position.Y += cat.Width + spacing;
 						}
 					}
 				}
