@@ -191,7 +191,7 @@ namespace Arranger
 
             if (screenManager != null)
             {
-                screenManager.CameraMain.ViewPortSize = GameSettings.Global.screenResolution; ;
+                screenManager.CameraMain.ViewPortSize = GameSettings.Global.screenResolution;
                 screenManager.CameraMain.Zoom = new Vector2(GameSettings.Global.Scale);
                 screenManager.CameraMain.Update(0);
 

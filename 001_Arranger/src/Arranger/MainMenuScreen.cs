@@ -207,10 +207,10 @@ namespace Arranger
 
                     hasLargeApsPivot = categories[0] is ApsPivot;
 
-                    float preCatWidth = (topOffIndex | (hasLargeApsPivot ? 1 : 0)) != 0 ? 
+                    float preCatWidth = (topOffIndex != 0 || hasLargeApsPivot) ? 
                         categories[0].Width + spacing + categories[1].Width + spacing : 
                         categories[0].Width + spacing;
-                    float puzzleCatWidth = (topOffIndex | (hasLargeApsPivot ? 1 : 0)) != 0 ? 
+                    float puzzleCatWidth = (topOffIndex != 0 || hasLargeApsPivot) ? 
                         categories[2].Width : 
                         categories[1].Width;
 

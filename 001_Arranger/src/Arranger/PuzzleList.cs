@@ -64,19 +64,16 @@ namespace Arranger
         /// <param name="puzzleListName">Name of the puzzle list file.</param>
         public PuzzleList(ContentManager contentManager, string puzzleListName)
         {
-            string name = puzzleListName;
             // Resolves to Content/Textures/Puzzles/<name>.xml in the Android assets; a missing
             // file makes Assets.Open throw.
-            var path = "Content/" + "Textures" + "/" + "Puzzles" + "/" + name + ".xml";
+            var path = "Content/Textures/Puzzles/" + puzzleListName + ".xml";
 
             XmlSerializer serializer = new XmlSerializer(typeof(List<PuzzleListItem>));
 
             using (Stream stream = Microsoft.Xna.Framework.Game.Activity.Assets.Open(path))
             using (XmlReader reader = XmlReader.Create(stream))
             {
-                List<PuzzleListItem> pl = (List<PuzzleListItem>)serializer.Deserialize(reader);
-
-                puzzleItems = pl;
+                puzzleItems = (List<PuzzleListItem>)serializer.Deserialize(reader);
 
                 foreach (PuzzleListItem puzzle in puzzleItems)
                 {

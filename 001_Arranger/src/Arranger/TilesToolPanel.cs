@@ -76,7 +76,7 @@ namespace Arranger
                             {
                                 // A negative value marks an empty grid cell, so only non-negative
                                 // indices count as already placed.
-                                if (!(GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[i][j] < 0))
+                                if (GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[i][j] >= 0)
                                     existingPieces.Add(GameplayScreen.CurrentPuzzle.SavedPuzzle.Tiles[i][j]);
                             }
                         }
@@ -285,7 +285,6 @@ namespace Arranger
             // its narrowest size.
             if (input.NewHold && GameplayScreen.SelectedToolButtonIndex == index && width > medWidth[0] * toolBarScale && mouseDownImage != -1)
             {
-                input.GetMousePosition();
                 GameplayScreen.PlacingImageIndex = mouseDownImage;
                 GameplayScreen.IsPlacingImage = true;
                 GameplayScreen.PlacingImageMovedATile = true;
@@ -332,7 +331,7 @@ namespace Arranger
                 {
                     x = (i % tilesPerRow) * (colWidth * toolBarScale);
                     // The first column is centred half a column inside the panel edge.
-                    pos = (toolBarSide == ToolBarSide.Bottom) ? pos = new Vector2(0, (GameSettings.Global.screenResolution.Y - width + ((colWidth * toolBarScale) * 0.5f))) + new Vector2(y, x + transitionOffsetY) :
+                    pos = (toolBarSide == ToolBarSide.Bottom) ? new Vector2(0, (GameSettings.Global.screenResolution.Y - width + ((colWidth * toolBarScale) * 0.5f))) + new Vector2(y, x + transitionOffsetY) :
                         new Vector2(GameSettings.Global.screenResolution.X - width + ((colWidth * toolBarScale) * 0.5f), 0) + new Vector2(x, y + transitionOffsetY);
 
                     return true;

@@ -82,7 +82,6 @@ namespace Arranger
         /// </summary>
         public static float GetToolBarScale()
         {
-            float f = GameSettings.Global.DPIScale;
             return GameSettings.Global.DPIScale *0.7f;
         }
 

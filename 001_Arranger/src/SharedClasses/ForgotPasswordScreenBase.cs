@@ -151,9 +151,7 @@ namespace SharedClasses
                             }
                             else
                             {
-                                string tmpString = string.Format(incorrectString, userNameString);
-
-                                GameSettings.Global.DisplayMessage(tmpString);
+                                GameSettings.Global.DisplayMessage(string.Format(incorrectString, userNameString));
                             } 
                         break;
                         case ButtonIndexes.back:

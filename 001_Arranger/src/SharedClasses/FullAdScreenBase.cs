@@ -318,9 +318,7 @@ namespace SharedClasses
 				{
 					// This runs as async void, so any exception must be caught here. The
 					// continuation updates the screen state after the await.
-					var result = await inhouse_client.GetByteArrayAsync(inhouse_url);
-				
-					byte[] rawData=result;
+					byte[] rawData=await inhouse_client.GetByteArrayAsync(inhouse_url);
 					watch.Stop();
 
 					watch.Restart();

@@ -84,7 +84,6 @@ namespace SharedClasses
             float pulsate = 1f + sinCurve * 0.05f * selectionFade;
 
             ScreenManagerBase sm = screen.ScreenManager;
-            SpriteBatch spriteBatch = sm.SpriteBatch;
             SpriteFont font = sm.Font;
 
             float _scale = 0.7f * pulsate;

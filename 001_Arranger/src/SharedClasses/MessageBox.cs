@@ -79,12 +79,11 @@ namespace SharedClasses
         public static void Show(string messageBoxText, string caption, EventHandler<MessageBoxEventArgs> handler, MessageBoxButton buttonType, string _okTitle, string _cancelTitle)
         {
 
-            MessageBoxButton _button = buttonType;
             // The cancel title goes on the dialog's negative button; an empty string means there
             // is no cancel button (OK and YesNo).
             string negativeButtonStr = _cancelTitle;
             string[] otherButtons = null;
-            switch (_button)
+            switch (buttonType)
             {
                 case MessageBoxButton.OK:
                     negativeButtonStr = "";
@@ -138,7 +137,7 @@ namespace SharedClasses
                         // btnIndex continues counting after the cancel button so
                         // ConvertClickIndexToButton sees the same positions. Example: YesNoCancel
                         // gives Cancel=0, Yes=1, No=2.
-                        MessageBoxResult messageBoxResult = MessageBox.ConvertClickIndexToButton(_button, btnIndex);
+                        MessageBoxResult messageBoxResult = MessageBox.ConvertClickIndexToButton(buttonType, btnIndex);
                         switch (messageBoxResult)
                         {
                             case MessageBoxResult.OK:

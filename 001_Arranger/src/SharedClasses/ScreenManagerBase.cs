@@ -354,7 +354,6 @@ namespace SharedClasses
             if (backGround != null && backGround.LoadComplete)
                 backGround.Draw(elapsedTime);
 
-            int screenIndex = 0;
             // Found anew each draw, as an update may have removed screens since the last one;
             // only the first topmost screen is kept.
             topMostScreenIndex = -1;
@@ -363,9 +362,8 @@ namespace SharedClasses
                 GameScreenBase screen = screens[i];
                 if(topMostScreenIndex == -1 && screen.IsTopMost)
                 {
-                    topMostScreenIndex = screenIndex;
+                    topMostScreenIndex = i;
                 }
-                screenIndex++;
                 if (screen.ScreenState != ScreenState.Hidden)
                 { 
                     if (screen.LoadComplete)
@@ -411,11 +409,9 @@ namespace SharedClasses
 
             foreach (string subFolder in searchFolders)
             {
-                string directory = subFolder;
-
                 // Localized assets share the base name plus a suffix, for example "logo" becomes
                 // "logo.fr" with the file "logo.fr.xnb".
-                string testAssetName = assetName + "." + directory;
+                string testAssetName = assetName + "." + subFolder;
 
                 if (System.IO.File.Exists(Path.Combine(Content.RootDirectory + GameSettings.Global.texturesFolder, testAssetName + ".xnb")))
                 {

@@ -178,7 +178,7 @@ namespace Arranger.PivotMenuSystem
             // Only a yes answer removes anything; any other answer leaves the list as it was.
             if (e.result == GameSettingsBase.DisplayQuestionResult.Yes)
             {
-                GameSettings.Global.GlobalServices.RemoveFriend(GameSettings.Global.OnlineUserID, GameSettings.Global.OnlineUserKey, friendIDToRemove.ToString().ToString(), MexondGamesServices.MexondGamesServiceReference.UserServiceEnum.Trial, GameSettings.Global.GameId);
+                GameSettings.Global.GlobalServices.RemoveFriend(GameSettings.Global.OnlineUserID, GameSettings.Global.OnlineUserKey, friendIDToRemove.ToString(), MexondGamesServices.MexondGamesServiceReference.UserServiceEnum.Trial, GameSettings.Global.GameId);
                 // The friend is removed locally at once, without waiting for the service reply,
                 // and the row goes too, so the count check in Draw still holds.
                 GameSettings.Global.OnlineFriends.RemoveAll(x => x.UserID == friendIDToRemove);

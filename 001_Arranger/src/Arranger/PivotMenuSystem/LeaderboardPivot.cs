@@ -299,7 +299,7 @@ namespace Arranger.PivotMenuSystem
                         {
                             // This marker uses Global.Scale rather than MenuScale, so it does not
                             // follow the narrowing done above.
-                            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, new Vector2(_position.X + 22 * GameSettings.Global.Scale, _drawStringpos.Y + 13 * GameSettings.Global.Scale - 0f), blankRectangle, Color.DarkSeaGreen, 0f, new Vector2(blankRectangle.Width * 0.5f, blankRectangle.Height * 0.5f), (10 * GameSettings.Global.Scale) / blankRectangle.Width, SpriteEffects.None, 0f);
+                            DrawingManager.DrawOnHudLayer(GameSettings.Global.MenuMaterial.Texture, new Vector2(_position.X + 22 * GameSettings.Global.Scale, _drawStringpos.Y + 13 * GameSettings.Global.Scale), blankRectangle, Color.DarkSeaGreen, 0f, new Vector2(blankRectangle.Width * 0.5f, blankRectangle.Height * 0.5f), (10 * GameSettings.Global.Scale) / blankRectangle.Width, SpriteEffects.None, 0f);
 
                         }
 

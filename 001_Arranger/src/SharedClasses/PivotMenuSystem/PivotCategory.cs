@@ -233,7 +233,7 @@ namespace SharedClasses.PivotMenuSystem
                     if (j >= menuItems.Count)
                         break;
                     PivotMenuItem currentItem = menuItems[j];
-                    if (currentItem != null && currentItem != null)
+                    if (currentItem != null)
                     {
                         currentItem.Dispose();
                     }
@@ -297,7 +297,6 @@ namespace SharedClasses.PivotMenuSystem
                     PivotMenuItem currentItem = menuItems[i];
                     if (currentItem != null)
                     {
-                        Vector2 newPos = Vector2.Zero;
                         int y = 0;
                         int x = 0;
                         bool canBePlaced = false;
@@ -361,7 +360,6 @@ namespace SharedClasses.PivotMenuSystem
                     PivotMenuItem currentItem = menuItems[i];
                     if (currentItem != null)
                     {
-                        Vector2 newPos = Vector2.Zero;
                         int y = 0;
                         int x = 0;
                         bool canBePlaced = false;
