@@ -327,7 +327,7 @@ namespace Arranger
             float playFieldWidth = puzzleTexture.Width;
             float playFieldHeight = puzzleTexture.Height;
             // PuzzleOption 1 swaps width and height, so the play field is laid out rotated.
-            if (CurrentPuzzle.PuzzleOption == 1)
+            if (CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
             {
                 playFieldWidth = puzzleTexture.Height;
                 playFieldHeight = puzzleTexture.Width;
@@ -391,7 +391,7 @@ namespace Arranger
             // This first rectangle is replaced by PositionToolBarAndButtons at the end of
             // LoadContent.
             pauseButton_rectangle = new Rectangle((int)((float)rec_pause.Width * 0.5f * GameSettings.Global.Scale),
-                    (int)((float)multiplayer_getOnlineInfoTimeMax * GameSettings.Global.Scale + (float)rec_pause.Height * 0.5f * GameSettings.Global.Scale),
+                    (int)(30f * GameSettings.Global.Scale + (float)rec_pause.Height * 0.5f * GameSettings.Global.Scale),
                     (int)((float)rec_pause.Width * GameSettings.Global.Scale),
                     (int)((float)rec_pause.Height * GameSettings.Global.Scale));
             usingContinueBtn = false;
@@ -853,7 +853,7 @@ namespace Arranger
             // Integer division drops partial tiles. Example: a 1030x720 picture with 100x100 tiles
             // gives a 10x7 grid.
             GameSettings.GridSize = new Point(puzzleTexture.Width / GameSettings.TileSize.X, puzzleTexture.Height / GameSettings.TileSize.Y);
-            if (CurrentPuzzle.PuzzleOption == 1)
+            if (CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 GameSettings.GridSize = new Point(puzzleTexture.Height / GameSettings.TileSize.Y, puzzleTexture.Width / GameSettings.TileSize.X);
 
             int id = 0;
@@ -1928,7 +1928,7 @@ namespace Arranger
                 {
                     float playFieldWidth = puzzleTexture.Width;
                     float playFieldHeight = puzzleTexture.Height;
-                    if (CurrentPuzzle.PuzzleOption == 1)
+                    if (CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                     {
                         playFieldWidth = puzzleTexture.Height;
                         playFieldHeight = puzzleTexture.Width;

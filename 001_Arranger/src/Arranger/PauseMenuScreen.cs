@@ -270,7 +270,7 @@ namespace Arranger
 				float prevAngle = 0f;
 				// With PuzzleOption 1 the picture is rotated a quarter turn, so width and height
 				// are swapped before fitting it.
-				if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+				if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
 				{
 					prevAngle = (float)Math.PI * 0.5f;
 					puzzleWidth = GameplayScreen.puzzleTexture.Height;

@@ -296,7 +296,7 @@ namespace Arranger
 
                 // Puzzle option 1 turns the picture by a quarter turn, so the character is drawn
                 // rotated by -90 degrees and later offsets swap their axes.
-                if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+                if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 {
                     rot = MathHelper.Pi / -2f;
                 }
@@ -366,7 +366,7 @@ namespace Arranger
                 float boneX = boneOffset.X * boneCoefficent.X * _avatar.Scale.X;
                 float boneY = (-boneOffset.Y) * boneCoefficent.Y * _avatar.Scale.Y;
 
-                if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+                if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 {
                     boneX = (-boneOffset.Y) * boneCoefficent.X * _avatar.Scale.X;
                     boneY = (-boneOffset.X) * boneCoefficent.Y * _avatar.Scale.Y;
@@ -508,7 +508,7 @@ namespace Arranger
                 // cycle; the float value offsets the phase so layers can start at different
                 // points.
                 float randY = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_sinusway].PropertiesF[0]) % 1f * (float)(-PuzzleLayers.MaxSize.Y);
-                if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+                if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 {
                     randY = randX;
                     randX = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_sinusway].PropertiesF[0]) % 1f * (float)(-PuzzleLayers.MaxSize.X);
@@ -524,7 +524,7 @@ namespace Arranger
                 // Travels at least the picture height, or further when the sprite starts low
                 // enough that it has to clear its own half height before leaving the top.
                 float randY = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
-                if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+                if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 {
                     randY = randX;
                     randX = ((GameSettings.Global.TotalElapsedTime * 0.1f) - AnimationProperties[(int)AnimationType.float_out].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));
@@ -558,7 +558,7 @@ namespace Arranger
                 float ran = (float)Math.Sin((GameSettings.Global.TotalElapsedTime * ((1.5f + this.randomFloat) * speedScale)) - this.randomFloat) + 1f;
                 float randX = -20f + (ran * 40);
                 float randY = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.Y, (PuzzleLayers.MaxSize.Y - pos.Y + tex.Height * 0.5f * scale.Y));
-                if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+                if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 {
                     randY = randX;
                     randX = ((GameSettings.Global.TotalElapsedTime * animSpeed) - AnimationProperties[(int)AnimationType.float_out_rotate].PropertiesF[0]) % 1f * Math.Max(PuzzleLayers.MaxSize.X, (PuzzleLayers.MaxSize.X - pos.X + tex.Width * 0.5f * scale.X));

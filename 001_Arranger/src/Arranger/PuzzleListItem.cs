@@ -134,7 +134,7 @@ namespace Arranger
             Point puzzleSize = new Point(tilesX, tilesY);
 
             // Option 1 swaps width and height
-            if (puzzleOption == 1)
+            if (puzzleOption == (int)PuzzleOptionType.rotate90)
             {
                 puzzleSize = new Point(tilesY, tilesX);
             }

@@ -73,7 +73,7 @@ namespace Arranger
             int sourceY = _tilePosition.Y;
             // Puzzle option 1 takes the picture rotated a quarter turn, so the source cell is
             // transposed and mirrored. With a grid width of 4, tile (1,2) samples cell (2,2).
-            if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+            if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
             {
                 sourceX = _tilePosition.Y;
                 sourceY = GameSettings.GridSize.X - 1 - _tilePosition.X;
@@ -118,7 +118,7 @@ namespace Arranger
         public void TryJoinGroup(PuzzleTile _otherTile, Point _otherTileCords, Point _thisTileCords)
         {
             float targetRotation = 0f;
-            if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1)
+            if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90)
                 targetRotation = MathHelper.PiOver2;
 
             // Tiles join only when both sit at the solved rotation within 0.1 rad and their home

@@ -36,7 +36,7 @@ namespace Arranger
             Name = _name;
             ShapeTileSet = 0;
             BestTimePlayed = 0;
-            Shape_BestTimePlayed = new long[2];
+            Shape_BestTimePlayed = new long[(int)GameSettings.TileShapesEnum.length];
             for (int i = 0; i < Shape_BestTimePlayed.Length; i++)
             {
                 Shape_BestTimePlayed[i] = 0;
@@ -47,7 +47,7 @@ namespace Arranger
         {
             // Used when rebuilding a saved object. Only the best-time array is allocated, and the
             // tile arrays are left null until they are loaded or Reset runs.
-            Shape_BestTimePlayed = new long[2];
+            Shape_BestTimePlayed = new long[(int)GameSettings.TileShapesEnum.length];
         }
 
         //methods
@@ -110,7 +110,7 @@ namespace Arranger
                     float expectedRotation = 0;
                     // With PuzzleOption 1 a tile counts as solved when rotated a quarter turn
                     // either way, within 0.1 radians. Otherwise it must be near 0.
-                    if (pli.PuzzleOption == 1)
+                    if (pli.PuzzleOption == (int)PuzzleOptionType.rotate90)
                     {
                         expectedRotation = MathHelper.PiOver2;
                     }

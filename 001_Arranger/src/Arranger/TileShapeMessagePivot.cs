@@ -28,7 +28,7 @@ namespace Arranger
 
             // Shape icons are looked up as shape_0_ico and shape_1_ico; the index doubles as the
             // shape value passed on.
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; i < (int)GameSettings.TileShapesEnum.length; i++)
             {
                 Rectangle SourceRectangle = GameSettings.Global.MenuMaterial.GetTileByName("shape_" + i.ToString() + "_ico").SourceRectangle;
 

@@ -489,7 +489,7 @@ namespace Arranger
             float rotationOffset = 0;
             // Puzzle option 1 expects every piece to rest at a quarter turn; a tolerance of 0.1
             // radians is allowed.
-            if (GameplayScreen.CurrentPuzzle.PuzzleOption == 1) rotationOffset = MathHelper.PiOver2;
+            if (GameplayScreen.CurrentPuzzle.PuzzleOption == (int)PuzzleOptionType.rotate90) rotationOffset = MathHelper.PiOver2;
             if (GameplayScreen.PictureTiles[tileIndex].Rotation > rotationOffset + 0.1f
                 || GameplayScreen.PictureTiles[tileIndex].Rotation < rotationOffset - 0.1f
                 || GameplayScreen.PictureTiles[tileIndex].TilePosition.X != x
@@ -566,14 +566,14 @@ namespace Arranger
                 {
                     if (GameSettings.Global.UseShapedPieces == false || GameplayScreen.CurrentPuzzle == null || GameplayScreen.CurrentPuzzle.SavedPuzzle == null || GameplayScreen.CurrentPuzzle.SavedPuzzle.ShapeTileSet == 0)
                     {
-                        DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, btnTexture, 0f, Vector2.One * toolBarScale, new Vector2(0.5f, 0.5f), true, tintColor), 3, DrawingBlendingType.Normal);
+                        DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, btnTexture, 0f, Vector2.One * toolBarScale, new Vector2(0.5f, 0.5f), true, tintColor), DrawLayer, DrawingBlendingType.Normal);
                     }
                     float _scale;
                     // The piece is fitted to 92% of the box width using its larger side. Shaped
                     // pieces add the jig size on both sides of that side.
                     if (GameSettings.Global.UseShapedPieces) _scale = (float)btnTexture.Width / (float)Math.Max(GameplayScreen.CurrentPuzzle.TileSize[0] + GameplayScreen.JigSize.Y * 2, GameplayScreen.CurrentPuzzle.TileSize[1] + GameplayScreen.JigSize.Y * 2) * 0.92f;
                     else _scale = (float)btnTexture.Width / (float)Math.Max(GameplayScreen.CurrentPuzzle.TileSize[0], GameplayScreen.CurrentPuzzle.TileSize[1]) * 0.92f;
-                    pt.Draw(pos, _scale * toolBarScale, transitionAlpha, 2, true, 0f);
+                    pt.Draw(pos, _scale * toolBarScale, transitionAlpha, DrawLayerTiles, true, 0f);
                 }
                 else
                 {
@@ -581,14 +581,14 @@ namespace Arranger
                     {
                         if (GameplayScreen.turn_waitButton_alpha > 0)
                         {
-                            DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, menuitem_wait_srcRec, 0f, Vector2.One * toolBarScale * 0.8f, new Vector2(0.5f, 0.5f), true, turn_playButton_pressed ? new Color(100, 100, 100) * GameplayScreen.turn_waitButton_alpha : tintColor * GameplayScreen.turn_waitButton_alpha), 3, DrawingBlendingType.Normal);
+                            DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, menuitem_wait_srcRec, 0f, Vector2.One * toolBarScale * 0.8f, new Vector2(0.5f, 0.5f), true, turn_playButton_pressed ? new Color(100, 100, 100) * GameplayScreen.turn_waitButton_alpha : tintColor * GameplayScreen.turn_waitButton_alpha), DrawLayer, DrawingBlendingType.Normal);
                         }
                         if (GameplayScreen.turn_playButton_alpha > 0)
                         {
                             // The play button pulses between scales of 1.0 and 1.1.
                             float butSin = (float)Math.Sin(GameSettings.Global.TotalElapsedTime * 6) + 1;
                             float butScale = 1 + (butSin * 0.05f);
-                            DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, menuitem_playnow_srcRec, 0f, Vector2.One * toolBarScale * butScale * 0.8f, new Vector2(0.5f, 0.5f), true, turn_playButton_pressed ? new Color(100, 100, 100) * GameplayScreen.turn_playButton_alpha : tintColor * GameplayScreen.turn_playButton_alpha), 3, DrawingBlendingType.Normal);
+                            DrawingManager.DrawOnLayer(new DrawRequest(GameSettings.Global.MenuMaterial.Texture, pos, true, menuitem_playnow_srcRec, 0f, Vector2.One * toolBarScale * butScale * 0.8f, new Vector2(0.5f, 0.5f), true, turn_playButton_pressed ? new Color(100, 100, 100) * GameplayScreen.turn_playButton_alpha : tintColor * GameplayScreen.turn_playButton_alpha), DrawLayer, DrawingBlendingType.Normal);
                         }
                         // The pressed look is cleared after drawing, so it lasts only for frames
                         // where input set it again.

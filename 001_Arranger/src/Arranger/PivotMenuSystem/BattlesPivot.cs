@@ -26,7 +26,7 @@ namespace Arranger.PivotMenuSystem
 		private bool firstLoad;
 		public float inactiveTileAnimationTime;
 
-		private float nextInactiveTileAnimationTime = 6;
+		private float nextInactiveTileAnimationTime = nextInactiveTileAnimationTimeMax;
 
 		private BattlesPivotItem.TurnListType turnListType;
 

@@ -242,7 +242,7 @@ namespace Arranger.PivotMenuSystem
             {
                 if (drawTitle)
                 {
-                    _position.Y = _position.Y + 80 * GameSettings.Global.MenuScale;
+                    _position.Y = _position.Y + PivotCategory.titleHeight * GameSettings.Global.MenuScale;
 
                 }
                 // Landscape phones draw a shorter split panel and list only six rows so it fits

@@ -112,8 +112,8 @@ namespace Arranger.PivotMenuSystem
                 puzzleList_ResetTexture = GameSettings.Global.MenuMaterial.GetTileByName("menuitem_resetmain").SourceRectangle;
                 puzzleList_HighscoreTexture = GameSettings.Global.MenuMaterial.GetTileByName("menuitem_highscoremain").SourceRectangle;
 
-                shape_mini_icoTexture = new Rectangle[2];
-                for (int i = 0; i < 2; ++i)
+                shape_mini_icoTexture = new Rectangle[(int)GameSettings.TileShapesEnum.length];
+                for (int i = 0; i < (int)GameSettings.TileShapesEnum.length; ++i)
                 {
                     shape_mini_icoTexture[i] = GameSettings.Global.MenuMaterial.GetTileByName("shape_" + i + "_mini_ico").SourceRectangle;
                 }

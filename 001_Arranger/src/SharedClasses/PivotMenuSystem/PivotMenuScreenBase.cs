@@ -271,7 +271,7 @@ namespace SharedClasses.PivotMenuSystem
 				if (!backBtnPressed)
 				{
 					// Category layout must match Draw exactly, or taps land on the wrong tiles.
-					Vector2 position = (int)this.scrollDirection == 0 ? new Vector2(this.basePosition_tl.X - this.scrollPosition.X, this.basePosition_tl.Y) :
+					Vector2 position = this.scrollDirection == ScrollDirection.Horizontal ? new Vector2(this.basePosition_tl.X - this.scrollPosition.X, this.basePosition_tl.Y) :
 									new Vector2(this.basePosition_tl.X, this.basePosition_tl.Y - this.scrollPosition.Y);
 
 					totalWidth = 0;
@@ -286,7 +286,7 @@ namespace SharedClasses.PivotMenuSystem
 						// Zero-width categories take no space and add no spacing, as in Draw.
 						if (cat.Width != 0f)
 						{
-							if ((int)scrollDirection == 0)
+							if (scrollDirection == ScrollDirection.Horizontal)
 							{
 								position.X += cat.Width + spacing;
 							}
@@ -471,7 +471,7 @@ namespace SharedClasses.PivotMenuSystem
 					}
 					else
 					{
-						float flick_sp = ((int)this.scrollDirection == 0 ? this.scrollSpeed.X : this.scrollSpeed.Y);
+						float flick_sp = (this.scrollDirection == ScrollDirection.Horizontal ? this.scrollSpeed.X : this.scrollSpeed.Y);
 						// normal behavior "sliding" with touch screen
 						if (Math.Abs(flick_sp) > 0)
 						{
@@ -592,7 +592,7 @@ namespace SharedClasses.PivotMenuSystem
 		{
 			base.Draw(elapsedTime);
 
-			Vector2 position = (int)this.scrollDirection == 0 ? new Vector2(this.basePosition_tl.X - this.scrollPosition.X, this.basePosition_tl.Y) :
+			Vector2 position = this.scrollDirection == ScrollDirection.Horizontal ? new Vector2(this.basePosition_tl.X - this.scrollPosition.X, this.basePosition_tl.Y) :
 				new Vector2(this.basePosition_tl.X, this.basePosition_tl.Y - this.scrollPosition.Y);
 
             float transitionOffset = 0;
@@ -629,7 +629,7 @@ namespace SharedClasses.PivotMenuSystem
 
 					if (this.TransitionPosition != 0f)
 					{
-						if ((int)scrollDirection == 0)
+						if (scrollDirection == ScrollDirection.Horizontal)
 						{
 							pos.Y += transitionOffset;
 						}
@@ -645,7 +645,7 @@ namespace SharedClasses.PivotMenuSystem
 					// Zero-width categories take no space and add no spacing.
 					if (cat.Width != 0f)
 					{
-						if ((int)scrollDirection == 0)
+						if (scrollDirection == ScrollDirection.Horizontal)
 						{
 							position.X += cat.Width + spacing;
 						}
