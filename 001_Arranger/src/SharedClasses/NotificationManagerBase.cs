@@ -185,7 +185,7 @@ namespace SharedClasses
                         if (waitTime <= float.Epsilon)
                         {
                             transitioningOn = false;
-                            // Zeroed so the next banner loads its own time at line 741.
+                            // Zeroed so the next banner loads its own time.
                             waitTime = 0;
                         }
                     }

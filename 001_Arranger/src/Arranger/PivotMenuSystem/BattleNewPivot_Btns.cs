@@ -204,7 +204,7 @@ namespace Arranger.PivotMenuSystem
         }
 
         /// <summary>
-        /// The raw, untrimmed entry is kept so the result handler can test it as an e-mail and use
+        /// The trimmed entry is kept so the result handler can test it as an e-mail and use
         /// it as the invite recipient.
         /// </summary>
         private string lastSearchUserName;
