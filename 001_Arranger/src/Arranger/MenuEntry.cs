@@ -55,14 +55,14 @@ namespace Arranger
             rectangle.Height = (int)(backSourceRectangle.Height * GameSettings.Global.MenuScale);
         }
         
-        public static new void LoadContent(ContentManager content)
+        public static void LoadContent(ContentManager content)
         {
             // Must run before any MenuEntry is constructed, because the constructor sizes its
             // rectangle from this shared source rectangle.
             backSourceRectangle = ArrangerGame.screenManager.menuItemBack;
         }
 
-        public static new void UnloadContent()
+        public static void UnloadContent()
         {
 
         }

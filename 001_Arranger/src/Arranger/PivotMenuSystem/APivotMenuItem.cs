@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 namespace Arranger.PivotMenuSystem
 {
     /// <summary>
-    /// Base menu item for this game. The static LoadContent hides the base member and is empty.
+    /// Base menu item for this game. The static LoadContent is empty.
     /// </summary>
     class APivotMenuItem : PivotMenuItem
     {
@@ -23,7 +23,7 @@ namespace Arranger.PivotMenuSystem
 
         #region Content Load & Unload
 
-        public static new void LoadContent(Microsoft.Xna.Framework.Content.ContentManager _content)
+        public static void LoadContent(Microsoft.Xna.Framework.Content.ContentManager _content)
         {
         }
 

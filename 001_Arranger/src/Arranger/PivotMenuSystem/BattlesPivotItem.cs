@@ -24,7 +24,7 @@ namespace Arranger.PivotMenuSystem
 
         PuzzleListItem puzzleListItem;
 
-        public new static void LoadContent(Microsoft.Xna.Framework.Content.ContentManager _content)
+        public static void LoadContent(Microsoft.Xna.Framework.Content.ContentManager _content)
         {
             // The sprite rectangles are static and loaded once for every tile. A zero background
             // width means "not loaded yet", which Draw also checks before drawing anything.
