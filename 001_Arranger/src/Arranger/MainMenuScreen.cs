@@ -25,8 +25,8 @@ namespace Arranger
         bool settingsBtnPressed;
 
         Vector2[] bubblePos;
-        float[] bubbleXSpeedValue;
-        float[] bubbleYMotionValue;
+        float[] bubbleFallSpeedValue;
+        float[] bubbleSwayValue;
         float[] bubbleScaleValue;
 
         Rectangle bubbleRec;
@@ -97,8 +97,8 @@ namespace Arranger
 
             bubbleSpriteEffect = new Microsoft.Xna.Framework.Graphics.SpriteEffects[count];
             bubblePos = new Vector2[count];
-            bubbleXSpeedValue = new float[count];
-            bubbleYMotionValue = new float[count];
+            bubbleFallSpeedValue = new float[count];
+            bubbleSwayValue = new float[count];
             bubbleScaleValue = new float[count];
             
             bubbleRec = GameSettings.Global.MenuMaterial.GetTileByName("maskros_motion").SourceRectangle;
@@ -106,8 +106,8 @@ namespace Arranger
             {
                 bubblePos[i].X = RandomMath.RandomBetween(0f, GameSettings.Global.screenResolution.X);
                 bubblePos[i].Y = RandomMath.RandomBetween(0f, -GameSettings.Global.screenResolution.Y) - bubbleRec.Height * GameSettings.Global.MenuScale;
-                bubbleXSpeedValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
-                bubbleYMotionValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
+                bubbleFallSpeedValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
+                bubbleSwayValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
                 bubbleScaleValue[i] = RandomMath.RandomBetween(0.6f, 1f);
                 bubbleSpriteEffect[i] = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
             }
@@ -307,9 +307,9 @@ namespace Arranger
             for (int i = 0; i < bubblePos.Length; i++)
             {
                 float r = 0;
-                float x = ((float)Math.Sin(GameSettings.Global.TotalElapsedTime * ((1.5f + bubbleYMotionValue[i]) * mul) - bubbleYMotionValue[i]) + 1f);
+                float x = ((float)Math.Sin(GameSettings.Global.TotalElapsedTime * ((1.5f + bubbleSwayValue[i]) * mul) - bubbleSwayValue[i]) + 1f);
 
-                float newY = bubblePos[i].Y + elapsedTime * fallSpeed * Math.Max(0.1f, bubbleXSpeedValue[i]);
+                float newY = bubblePos[i].Y + elapsedTime * fallSpeed * Math.Max(0.1f, bubbleFallSpeedValue[i]);
                 float xPos = (-20f + x * 40f) * GameSettings.Global.MenuScale;
                 r = (2f - x) * 0.5f;
 
@@ -324,8 +324,8 @@ namespace Arranger
                 {
                     bubblePos[i].X = RandomMath.RandomBetween(0f, GameSettings.Global.screenResolution.X);
                     bubblePos[i].Y = -bubbleRec.Height * GameSettings.Global.MenuScale;
-                    bubbleXSpeedValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
-                    bubbleYMotionValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
+                    bubbleFallSpeedValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
+                    bubbleSwayValue[i] = RandomMath.RandomBetween(0.5f, 1.5f);
                     bubbleScaleValue[i] = RandomMath.RandomBetween(0.6f, 1f);
                     bubbleSpriteEffect[i] = Microsoft.Xna.Framework.Graphics.SpriteEffects.None;
                 }
